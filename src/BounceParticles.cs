@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BounceParticles : ParticleManager {
+    public static BounceParticles instance;
+
+    void Awake() {
+        instance = this;
+    }
+}

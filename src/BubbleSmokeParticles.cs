@@ -1,0 +1,12 @@
+using DG.Tweening;
+using UnityEngine;
+
+public class BubbleSmokeParticles : ParticleManager
+{
+    public static BubbleSmokeParticles instance;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+}

@@ -1,0 +1,10 @@
+public class CamFollowSpitButton : UnityEngine.MonoBehaviour
+{
+  public bool Change
+  {
+    set
+    {
+      CameraManager.instance.doLockToBubble = value;
+    }
+  }
+}

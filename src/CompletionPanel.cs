@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CompletionPanel : MonoBehaviour {
+    private void Start() {
+    }
+}

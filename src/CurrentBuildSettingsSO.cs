@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CurrentBuildSettingsSO : ScriptableObject
+{
+    public GlobalBuildSettingsSO globalSetting;
+    public PersonalizedBuildSettingSO personalizedSetting;
+}

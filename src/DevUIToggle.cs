@@ -1,0 +1,10 @@
+public class DevUIToggle : UnityEngine.MonoBehaviour
+{
+  public bool Change
+  {
+    set
+    {
+      DeveloperMode.HideUI(value);
+    }
+  }
+}

@@ -1,0 +1,10 @@
+public class DevZoomSlider : UnityEngine.MonoBehaviour
+{
+  public float Change
+  {
+    set
+    {
+      CameraManager.instance.SetOrthographicSize(value);
+    }
+  }
+}

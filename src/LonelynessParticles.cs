@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LonelynessParticles : ParticleManager
+{
+    public static LonelynessParticles instance;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+}

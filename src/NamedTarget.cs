@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class NamedTarget : MonoBehaviour
+{
+    public static Dictionary<string, NamedTarget> namedTargets = new Dictionary<string, NamedTarget>();
+    public string myName;
+    public bool isInWorldSpace;
+
+    private void Awake() {
+        if (!namedTargets.ContainsKey(myName))
+            namedTargets.Add(myName, this);
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * Declares a component with no fields or methods.
+ */
+using UnityEngine;
+
+public class OneWayGround : MonoBehaviour
+{
+
+}

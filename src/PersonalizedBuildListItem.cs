@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class PersonalizedBuildListItem
+{
+    public PersonalizedBuildSettingSO entry;
+    public bool active;
+}

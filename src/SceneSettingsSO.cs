@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "SceneSettings", menuName = "SO/SceneSettings")]
+public class SceneSettingsSO : ScriptableObject
+{
+    public SceneSO initialScene;
+    public SceneSO[] allScenes;
+}

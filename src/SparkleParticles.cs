@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SparkleParticles : ParticleManager
+{
+    public static SparkleParticles instance;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+}

@@ -1,0 +1,14 @@
+using DG.Tweening;
+using UnityEngine;
+
+public class SuperBounce : MonoBehaviour
+{
+    public SpriteRenderer highlightRenderer;
+    
+    public void Trigger()
+    {
+        highlightRenderer.enabled = true;
+        highlightRenderer.color = Color.white;
+        Tween tween = highlightRenderer.DOFade(0, 0.2f).OnComplete(()=> highlightRenderer.enabled = false);
+    }
+}

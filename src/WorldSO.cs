@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "World00", menuName = "SO/WorldSO")]
+public class WorldSO : ScriptableObject
+{
+    public TextAsset[] rawBlueprints;
+}
