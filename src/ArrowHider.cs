@@ -19,7 +19,7 @@ public class ArrowHider : MonoBehaviour {
     }
 
     private void HandleDragStateChange(SwipeWorlds.State newState) {
-        if (newState == SwipeWorlds.State.Idle) {
+        if (newState == SwipeWorlds.State.relaxed) {
             CheckLeftRightArrow();
         } else {
             image.color = Color.clear;

@@ -2,7 +2,7 @@ public enum ZoomType {none, zoomIn, zoomOut}
 public enum ShotType { notLegal, normal}
 public enum TimeScaleResponse {regular, none, reverse}
 public enum TransitionType {none, full, outOnly}
-public enum UnloadStrategy {unload, hide}
+public enum UnloadStrategy {unloadAndFadeOut, hide}
 public enum PlayType {story, replay, challenge}
 public enum SubsceneStrategy {none, hide}
 public enum BlockType {regular, deadly, start, end, power, valuable, pinwheel, deadlyTravel, key, keyBlock, vanishBlock, upBlock, spikeEdges, enemyNormal, cannon, expanderSpike, superBouncy, stickyBlock, rotatingBlock, aimingCannon, stickySpecial, stickyReverse, stickyNormal, oneWay, inverseLock, powerNograv, movingBlock, ice, water, current}

@@ -49,7 +49,7 @@ public class Gem : MonoBehaviour {
         theGem.transform.DOKill();
         theGem.transform.localScale = Vector3.one;
         _hasBeenPickedUp            = false;
-        if (CurrentLevel.playType != PlayType.time) {
+        {
             theGem.SetActive(true);
 
             if (CurrentLevel.currentStats.gems.Length == 3) {
@@ -67,9 +67,6 @@ public class Gem : MonoBehaviour {
             }
             transform.localScale = collectedScale * Vector3.one;
 
-        }
-        else {
-            theGem.SetActive(false);
         }
     }
 

@@ -121,7 +121,7 @@ public class InSceneLevel : InScene
             yield return TransitionCanvas.instance.ActivateTransition(false, false);
             yield return hole.ZoomIn();
             BubbleSpawnController.instance.ScheduleRespawn();
-            if (CurrentLevel.playType == PlayType.adventure)
+            if (CurrentLevel.playType == PlayType.story)
             {
                 tutorialManager.StartTutorial(CurrentLevel.levelInfo);
             }
@@ -156,7 +156,7 @@ public class InSceneLevel : InScene
     {
         _isWinning = true;
         Audio.Event("lvl_complete");
-        if (CurrentLevel.playType != PlayType.adventure)
+        if (CurrentLevel.playType != PlayType.story)
         {
             SceneLoader.instance.LoadScene(completeLevelScene, false);
 
@@ -191,12 +191,12 @@ public class InSceneLevel : InScene
             SceneLoader.instance.LoadScene(menuScene, true);
             yield break;
         }
-        else if (!isNextLevel && lastLevel.Equals(new LevelInfo(5, 15)) && CurrentLevel.playType == PlayType.adventure)
+        else if (!isNextLevel && lastLevel.Equals(new LevelInfo(5, 15)) && CurrentLevel.playType == PlayType.story)
         {
             CurrentLevel.SetLevel(new LevelInfo(6, 0));
             isNextLevel = true;
         }
-        else if (!isNextLevel && CurrentLevel.playType == PlayType.adventure)
+        else if (!isNextLevel && CurrentLevel.playType == PlayType.story)
         {
             SceneLoader.instance.LoadScene(endScene, true);
             yield break;
@@ -259,7 +259,7 @@ public class InSceneLevel : InScene
 
         yield return hole.ZoomIn();
         BubbleSpawnController.instance.ScheduleRespawn();
-        if (CurrentLevel.playType == PlayType.adventure)
+        if (CurrentLevel.playType == PlayType.story)
         {
             tutorialManager.StartTutorial(CurrentLevel.levelInfo);
         }
@@ -308,7 +308,7 @@ public class InSceneLevel : InScene
 
     private IEnumerator CheckForComic()
     {
-        if (CurrentLevel.playType != PlayType.adventure)
+        if (CurrentLevel.playType != PlayType.story)
         {
             yield break;
         }

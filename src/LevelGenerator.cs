@@ -53,9 +53,9 @@ public class LevelGenerator : MonoBehaviour
             Debug.LogError("Should have loaded a blueprint");
         }
         Background.instance.GenerateBackground(blueprint);
-        // SectionGenerator reports the spawning coroutine through c, and that coroutine becomes
-        // the return value.
-        var newLevelSection = _sectionGenerator.GenerateSection(spawnPosition, blueprint, out var c);
+        // SectionGenerator returns the spawning coroutine and reports the section through its out
+        // parameter; that coroutine becomes the return value.
+        var c = _sectionGenerator.GenerateSection(spawnPosition, blueprint, out var newLevelSection);
         currentSection = newLevelSection;
         if (OnNewSection != null) {
             OnNewSection(currentSection);

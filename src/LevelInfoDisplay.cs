@@ -67,7 +67,7 @@ public class LevelInfoDisplay: MonoBehaviour {
 		challengeToggle.gameObject.SetActive(levelProgress.levelStats.isCompleted || DeveloperMode.isDevMode);
 
 		if (levelProgress.levelStats.isCompleted || DeveloperMode.isDevMode){
-			CurrentLevel.playType = isChallengeMode ? PlayType.challenge : PlayType.normal;
+			CurrentLevel.playType = isChallengeMode ? PlayType.challenge : PlayType.replay;
 		} else if (BlueprintHolder.GetWorldInfo(_levelButton.levelInfo.worldNum).hasStory){
 			CurrentLevel.playType = PlayType.story;
 		} else{

@@ -28,7 +28,7 @@ public class SetInitialCurrentLevel : MonoBehaviour
 
             // Jumps to level (10, 0) only when level (5, 15) is completed and (10, 0) is not yet
             // completed.
-            ProgressLevel valentineProgressLevel = ProgressLoaderSaver.GetLevelProgress(new LevelInfo(5, 15));
+            LevelProgress valentineProgressLevel = ProgressLoaderSaver.GetLevelProgress(new LevelInfo(5, 15));
             if (valentineProgressLevel.levelStats.isCompleted &&
                 !ProgressLoaderSaver.GetLevelProgress(new LevelInfo(10, 0)).levelStats.isCompleted)
             {

@@ -50,7 +50,7 @@ public class SpitkisserController : MonoBehaviour
 
 		if (!_currentSequence)
 		{
-			_currentSequence = emojis.GetSequence(new LevelInfo(1), isStartKisser);
+			_currentSequence = emojis.GetSequence(new LevelInfo(1, 0), isStartKisser);
 		}
 
 		ymer.gameObject.SetActive(false);

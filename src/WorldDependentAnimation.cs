@@ -1,5 +1,4 @@
 using System;
-using Localization;
 using UnityEngine;
 
 [Serializable]
