@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -15,6 +16,7 @@ public static class Program
         float seconds = args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : 5f;
         Application.persistentDataPath = Path.GetFullPath(args.Length > 1 ? args[1] : Path.Combine("example", "data"));
         Directory.CreateDirectory(Application.persistentDataPath);
+        Resources.rootFolder = Path.Combine(Path.GetDirectoryName(Here()), "..", "Resources");
         Console.WriteLine("persistentDataPath: " + Application.persistentDataPath);
 
         SceneManager.onSceneChange += (name, loaded) =>
@@ -33,4 +35,6 @@ public static class Program
             (SoundEngine.states.TryGetValue("state_world", out var world) ? world : "-"));
         return Host.exceptions.Count == 0 ? 0 : 1;
     }
+
+    static string Here([CallerFilePath] string path = null) => path;
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 /// <summary>
@@ -15,8 +16,11 @@ public static class GameHost
         var dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Application.persistentDataPath = dir;
+        Resources.rootFolder = Path.Combine(Path.GetDirectoryName(Here()), "..", "Resources");
         return dir;
     }
+
+    static string Here([CallerFilePath] string path = null) => path;
 
     public static FeaturesManager Features(bool copyLevels = true, bool prefs = false)
     {

@@ -28,3 +28,52 @@ public class LevelDataTests
         Assert.Contains("First steps", File.ReadAllText(Path.Combine(dir, "World001", "Blueprint000.json")));
     }
 }
+
+public class LevelDataRuleTests
+{
+    static string WriteOldCopy(string dir, long packModified)
+    {
+        var world = Path.Combine(dir, "World001");
+        Directory.CreateDirectory(world);
+        File.WriteAllText(Path.Combine(dir, "worldPackInfo.json"), "{\"modified\":" + packModified + "}");
+        File.WriteAllText(Path.Combine(world, "worldInfo.json"), "{\"worldNum\":1}");
+        File.WriteAllText(Path.Combine(world, "Blueprint000.json"),
+            "{\"tileDataList\":[],\"levelInfo\":{\"worldNum\":1,\"levelNum\":0},\"blueprintInfo\":{\"lastModified\":0,\"title\":\"Old copy\"}}");
+        return world;
+    }
+
+    [Fact]
+    public void NewerShippedPackReplacesTheCopies()
+    {
+        var dir = GameHost.Fresh();
+        var world = WriteOldCopy(dir, 0);
+        GameHost.Features();
+
+        Assert.Equal("First steps", BlueprintHolder.GetBlueprint(new LevelInfo(1, 0)).blueprintInfo.title);
+        Assert.Equal(2, BlueprintHolder.levelCount[1]);
+        Assert.True(File.Exists(Path.Combine(world, "Blueprint001.json")));
+    }
+
+    [Fact]
+    public void CopiesFromANewerPackAreKept()
+    {
+        var dir = GameHost.Fresh();
+        var world = WriteOldCopy(dir, 5);
+        GameHost.Features();
+
+        Assert.Equal("Old copy", BlueprintHolder.GetBlueprint(new LevelInfo(1, 0)).blueprintInfo.title);
+        Assert.Equal(1, BlueprintHolder.levelCount[1]);
+        Assert.False(File.Exists(Path.Combine(world, "Blueprint001.json")));
+    }
+
+    [Fact]
+    public void WithoutLocalStorageLevelsComeFromResourcesAlone()
+    {
+        var dir = GameHost.Fresh();
+        GameHost.Features(copyLevels: false);
+
+        Assert.Equal(2, BlueprintHolder.levelCount[1]);
+        Assert.Equal("Over the wall", BlueprintHolder.GetBlueprint(new LevelInfo(1, 1)).blueprintInfo.title);
+        Assert.Empty(Directory.GetFileSystemEntries(dir, "World*"));
+    }
+}
