@@ -195,7 +195,7 @@ public class LevelButton: MonoBehaviour {
 		} else if (levelInfo.levelNum == 0){
 			var worldIndex = CurrentLevel.levelSlice.GetWorldIndex(levelInfo.worldNum);
 			var previousWorldId = CurrentLevel.levelSlice.worlds[worldIndex-1];
-			var previousLevelId = BlueprintHolder.levelCount[worldIndex-1]-1;
+			var previousLevelId = BlueprintHolder.levelCount[previousWorldId]-1;
 
 			var isCompletedPreviousLevel =ProgressLoaderSaver.GetLevelProgress(new LevelInfo(previousWorldId, previousLevelId)).levelStats.isCompleted;
 			if (isCompletedPreviousLevel){

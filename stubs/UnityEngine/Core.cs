@@ -596,7 +596,9 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup => unscaledTime;
         public static float timeScale { get; set; } = 1;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        // As in Unity, the fixed step is kept at 0.0001 or more (a pause that sets 0 gets that).
+        static float _fixedDeltaTime = 0.02f;
+        public static float fixedDeltaTime { get => _fixedDeltaTime; set => _fixedDeltaTime = Math.Max(value, 0.0001f); }
         public static float fixedTime => _fixedTime;
         public static int frameCount { get; internal set; }
 
@@ -957,6 +959,12 @@ namespace UnityEngine
                 case null: return null;
                 case Object o: return map != null && map.TryGetValue(o, out var mapped) ? mapped : o;
                 case string _: return v;
+                case Delegate d when map != null:
+                    Delegate calls = null;
+                    foreach (var call in d.GetInvocationList())
+                        calls = Delegate.Combine(calls, call.Target != null && map.TryGetValue(call.Target, out var target)
+                            ? Delegate.CreateDelegate(call.GetType(), target, call.Method) : call);
+                    return calls;
                 case Array a:
                     var arr = (Array)a.Clone();
                     for (int i = 0; i < arr.Length; i++) arr.SetValue(Copy(a.GetValue(i), map), i);
