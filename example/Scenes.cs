@@ -33,7 +33,7 @@ public static class Scenes
         splash = Scene("Splash");
         menu = Scene("Menu", unload: UnloadStrategy.hide);
         levelSelect = Scene("LevelSelect");
-        level = Scene("Level");
+        level = Scene("Level", sub: SubsceneStrategy.none);
         levelBase = Scene("LevelBase", sub: SubsceneStrategy.none);
         builder = Scene("Builder");
         comic = Scene("Comic");
@@ -82,6 +82,7 @@ public static class Scenes
         var transition = transitionGo.AddComponent<TransitionCanvas>();
         transition.transitionInTime = 0.3f;
         transition.transitionOutTime = 0.3f;
+        transition.outsideColorKey = "transition";
         transition.fadeCanvas = transitionGo.AddComponent<CanvasGroup>();
         transition.bg = Add<Image>("Bg", transitionGo.transform);
         transition.transitionZoomEffect = Add<TransitionZoomEffect>("ZoomEffect", transitionGo.transform);

@@ -276,7 +276,7 @@ public class Book : MonoBehaviour {
         {
             FlipToNextPage();
         }
-        else if (playerHorizontalAxis < -.3f && Time.unscaledTime - _lastPageTurnTime > 0.4f && _state != State.inactive && _pageNumberInt != _pages.Length - 1)
+        else if (playerHorizontalAxis < -.3f && Time.unscaledTime - _lastPageTurnTime > 0.4f && _state != State.inactive && _pageNumberInt != 0)
         {
             FlipToPreviousPage();
         }
