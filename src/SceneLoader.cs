@@ -87,8 +87,8 @@ public class SceneLoader : MonoBehaviour
             yield return TransitionCanvas.instance.ActivateTransition(true);
         }
 
-        yield return SceneBehaviour.current.LoadSubScene(sceneSO);
         _waitForCallback = true;
+        yield return SceneBehaviour.current.LoadSubScene(sceneSO);
         while (_waitForCallback)
             yield return null;
 

@@ -173,6 +173,7 @@ namespace UnityEngine
                 return nt;
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.InitSerialized(c, 0);
             Attach(c);
             if (live) Lifecycle.Wake(c);
             return c;
@@ -302,7 +303,7 @@ namespace UnityEngine
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
+        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Cloner.InitSerialized(Activator.CreateInstance(type, true), 0);
     }
 
     public class Transform : Component, IEnumerable
@@ -493,6 +494,7 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done, waitFixed;
         internal float waitUntil = -1, waitUntilRealtime = -1;
+        int _yieldFrame = -1;
         internal object waitingOn;
         internal override bool keepWaiting => !done;
 
@@ -504,7 +506,7 @@ namespace UnityEngine
 
         internal bool Ready()
         {
-            if (waitFixed) return false;
+            if (waitFixed || Time.frameCount == _yieldFrame) return false;
             if (waitUntil >= 0) return Time.time >= waitUntil;
             if (waitUntilRealtime >= 0) return Time.unscaledTime >= waitUntilRealtime;
             if (waitingOn is YieldInstruction y) return !y.keepWaiting;
@@ -516,6 +518,7 @@ namespace UnityEngine
             waitUntil = waitUntilRealtime = -1;
             waitingOn = null;
             waitFixed = false;
+            _yieldFrame = Time.frameCount;
             while (!done)
             {
                 if (!owner || !owner.go.live) { Stop(); return; }
@@ -897,6 +900,23 @@ namespace UnityEngine
                         list.Add(f);
                 }
             return _fields[type] = list.ToArray();
+        }
+
+        /// <summary>As Unity's serializer does for a new object: serialized strings, arrays, lists and nested classes are never null.</summary>
+        internal static object InitSerialized(object o, int depth)
+        {
+            if (depth > 7) return o;
+            foreach (var f in Fields(o.GetType()))
+            {
+                if (IsEngineType(f.DeclaringType) || f.GetValue(o) != null) continue;
+                var t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(o, "");
+                else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(t));
+                else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null)
+                    f.SetValue(o, InitSerialized(Activator.CreateInstance(t), depth + 1));
+            }
+            return o;
         }
 
         internal static GameObject CloneTree(GameObject src, Dictionary<object, object> map, SceneData scene)
