@@ -395,10 +395,12 @@ namespace UnityEngine
     // No controller asset: a played state loops; a triggered state (trigger name = state name) plays
     // once, for clipLengths[name] or 1 s, then returns to the last looping state. A played state with
     // a clip length plays once too. Advances by Time.deltaTime * speed each frame while enabled, or
-    // by Update(dt).
+    // by Update(dt). The clips' animation events (host: events) call their function by SendMessage
+    // on this object when the state's time passes theirs.
     public class Animator : Behaviour
     {
         internal readonly Dictionary<string, float> clipLengths = new Dictionary<string, float>();
+        internal readonly List<(string state, float time, string function)> events = new List<(string, float, string)>();
         readonly Dictionary<string, object> _params = new Dictionary<string, object>();
         string _state = "", _loopState = "";
         float _time;
@@ -440,14 +442,20 @@ namespace UnityEngine
 
         public void Update(float deltaTime)
         {
+            string state = _state;
+            float before = _time;
             _time += deltaTime * speed;
-            float len = Length(_state, 1f);
-            if (_once && _time >= len)
+            float reached = _time, len = Length(_state, 1f);
+            bool ended = _once && _time >= len;
+            if (ended)
             {
                 float over = _time - len;
                 Enter(_loopState, false);
                 _time = over;
             }
+            foreach (var e in events.ToArray())
+                if (e.state == state && e.time >= before && (e.time < reached || ended && e.time <= len))
+                    gameObject.SendMessage(e.function);
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
