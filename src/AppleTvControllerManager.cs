@@ -26,7 +26,6 @@ public class AppleTvControllerManager : MonoBehaviour
 
     private void HandleControllerChange(Controller controller)
     {
-        if (controller == null) return;
         lastActiveController = controller;
         OnControllerChange?.Invoke(controller);
     }

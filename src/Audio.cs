@@ -6,8 +6,6 @@ using UnityEngine;
 /// </summary>
 public static class Audio
 {
-    public static bool isMusicOn { get; private set; }
-
     [RuntimeInitializeOnLoadMethod]
     private static void Init()
     {
@@ -47,8 +45,6 @@ public static class Audio
 
     public static void SetMusic(bool setOn)
     {
-        if (isMusicOn == setOn) return;
-        isMusicOn = setOn;
         SoundEngine.SetMusic(setOn);
     }
 }
