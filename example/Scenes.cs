@@ -35,7 +35,7 @@ public static class Scenes
         levelSelect = Scene("LevelSelect");
         level = Scene("Level", sub: SubsceneStrategy.none);
         levelBase = Scene("LevelBase", sub: SubsceneStrategy.none);
-        builder = Scene("Builder");
+        builder = Scene("Builder", sub: SubsceneStrategy.none);
         comic = Scene("Comic");
         settings = Scene("Settings", sub: SubsceneStrategy.none);
         complete = Scene("Complete", sub: SubsceneStrategy.none);

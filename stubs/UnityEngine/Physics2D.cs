@@ -40,7 +40,11 @@ namespace UnityEngine
             var l = Local(p);
             return World(new Vector2(Math.Clamp(l.x, -h.x, h.x), Math.Clamp(l.y, -h.y, h.y)));
         }
-        public float Distance(Vector2 p) => MathF.Max(0f, (p - Closest(p)).magnitude - r); // 0 inside
+        public float Distance(Vector2 p) // 0 inside, measured on the box's axes (no round trip through world rounding)
+        {
+            var l = Local(p);
+            return MathF.Max(0f, new Vector2(MathF.Max(0f, MathF.Abs(l.x) - h.x), MathF.Max(0f, MathF.Abs(l.y) - h.y)).magnitude - r);
+        }
         public Vector2 Extents => new Vector2(MathF.Abs(ux.x) * h.x + MathF.Abs(uy.x) * h.y + r, MathF.Abs(ux.y) * h.x + MathF.Abs(uy.y) * h.y + r);
     }
 
