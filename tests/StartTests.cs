@@ -1,5 +1,5 @@
+using System;
 using System.IO;
-using UnityEngine;
 using Xunit;
 
 public class StartTests
@@ -9,18 +9,18 @@ public class StartTests
     {
         var dir = GameHost.Fresh();
         File.WriteAllText(Path.Combine(dir, "progress.json"), "{\"progresses\":[],\"currentLevel\":{\"worldNum\":1,\"levelNum\":1}}");
+        var output = new StringWriter();
+        Console.SetOut(output);
 
-        Scenes.StartRoot();
-        SceneLoader.instance.LoadInitialIfNeeded();
-        Assert.Equal(new LevelInfo(1, 1), CurrentLevel.levelInfo);
+        Assert.Equal(0, Program.Main(new[] { "3", dir }));
+
+        var text = output.ToString();
+        Assert.Contains("current level restored: world 1, level 1", text);
+        Assert.True(text.IndexOf("scene loaded: Splash") < text.IndexOf("scene unloaded: Splash"));
+        Assert.True(text.IndexOf("scene unloaded: Splash") < text.IndexOf("scene loaded: Menu"));
+        Assert.Contains("scene chain: Root > Menu", text);
+        Assert.Contains("music: on, state_world: ymers_garden", text);
         Assert.Same(FeaturesManager.instance.mainLevelSlice, CurrentLevel.levelSlice);
-
-        Host.Run(0.6f);
-        Assert.Equal("Splash", SceneBehaviour.current.mySceneSO.buildName);
-        Assert.True(Host.RunUntil(() => SceneBehaviour.current.mySceneSO == Scenes.menu && !SceneLoader.instance.isWorking, 3));
-        Assert.False(SceneBehaviour.sceneBehaviours["Splash"].isLoaded);
-        Assert.Equal("ymers_garden", SoundEngine.states["state_world"]);
-        Assert.True(SoundEngine.isMusicPlaying);
-        Assert.Empty(Host.exceptions);
+        Assert.False(SceneLoader.instance.isWorking);
     }
 }
