@@ -45,8 +45,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<string, bool> onSceneChange;
 
         public static int sceneCount => _scenes.Count;
-        public static Scene GetActiveScene() => new Scene(_active);
-        public static Scene GetSceneAt(int index) => new Scene(_scenes[index]);
         public static Scene GetSceneByName(string name) => new Scene(_scenes.Find(s => s.name == name));
         public static bool SetActiveScene(Scene scene)
         {
@@ -82,7 +80,6 @@ namespace UnityEngine.SceneManagement
             _pending.Add((scene.data, op, false));
             return op;
         }
-        public static AsyncOperation UnloadSceneAsync(string name) => UnloadSceneAsync(GetSceneByName(name));
 
         /// <summary>Called at the start of each frame: pending loads and unloads finish.</summary>
         internal static void ProcessPending()
