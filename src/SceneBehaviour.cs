@@ -189,8 +189,8 @@ public class SceneBehaviour : MonoBehaviour
 
     /// <summary>
     /// The sub-scene must already be registered. An already-loaded sub-scene means unwinding up to
-    /// it instead of loading. The returned coroutine covers only this scene's hide; the child's
-    /// load finishes later and is signalled by OnLoadComplete.
+    /// it instead of loading. The returned coroutine covers this scene's hide, or the unwind; the
+    /// child's load (OnLoadComplete) or the unwind (OnUnloadComplete) may be over before it ends.
     /// </summary>
     public Coroutine LoadSubScene(SceneSO subSceneSO)
     {

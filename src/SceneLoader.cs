@@ -104,8 +104,8 @@ public class SceneLoader : MonoBehaviour
     {
         isWorking = true;
         yield return SceneBehaviour.current.UnloadCr();
-        yield return SceneBehaviour.current.LoadSubScene(sceneSO);
         _waitForCallback = true;
+        yield return SceneBehaviour.current.LoadSubScene(sceneSO);
         while (_waitForCallback)
             yield return null;
 

@@ -95,6 +95,16 @@ public class NavigationTests
         Assert.Same(Scenes.menu, SceneBehaviour.current.GetSuperScene(1));
         Assert.False(SceneManager.GetSceneByName("LevelSelect").isLoaded);
 
+        // A replace back to a scene in the chain unwinds to it and releases the loader for the next press.
+        SceneLoader.instance.LoadScene(Scenes.levelSelect);
+        Assert.True(Host.RunUntil(Settled, 3));
+        SceneLoader.instance.ReplaceScene(Scenes.menu);
+        Assert.True(Host.RunUntil(Settled, 3));
+        Assert.Same(Scenes.menu, SceneBehaviour.current.mySceneSO);
+        Button(b => b.gotoScene = Scenes.settings).Click();
+        Assert.True(Host.RunUntil(Settled, 3));
+        Assert.Same(Scenes.settings, SceneBehaviour.current.mySceneSO);
+
         // A button only clickable in another scene does nothing; one going up a level returns to the menu.
         Button(b => { b.goUpSceneHierarchy = 1; b.onlyClickableInThisScene = Scenes.levelSelect; }).Click();
         Assert.False(SceneLoader.instance.isWorking);
