@@ -72,7 +72,7 @@ public class AppearOnController : MonoBehaviour
                 break;
             case ControllerType.Joystick:
                 if (CurrentLevel.levelInfo.levelNum == 0 && CurrentLevel.levelInfo.worldNum == 1 &&
-                    CurrentLevel.playType == PlayType.replay)
+                    CurrentLevel.playType != PlayType.challenge)
                 {
                     Joystick joystick = controller as Joystick;
 

@@ -453,7 +453,7 @@ public class Bubble : MonoBehaviour {
 
             // Shitty Reminder
             if(ShittyReminder.instance) {
-                if(CurrentLevel.levelInfo.worldNum == 1 && CurrentLevel.playType == PlayType.replay) {
+                if(CurrentLevel.levelInfo.worldNum == 1 && CurrentLevel.playType != PlayType.challenge) {
                     if(ShotManager.instance.topSwipeCount >= 3) {
                         ShittyReminder.instance.ActivateTop();
                     } else if(ShotManager.instance.speedSwipeCount >= 3) {

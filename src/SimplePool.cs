@@ -43,6 +43,7 @@ public static class SimplePool
         {
             go = Object.Instantiate(prefab, position, rotation, parent);
             pool.Add(go);
+            go.SetActive(true);
             return go;
         }
 

@@ -129,6 +129,27 @@ public class BlockTests
     }
 
     [Fact]
+    public void AimedCannonsEachFireTheirOwnShotEveryCoolDownAtTheRestingBubble()
+    {
+        GameHost.Fresh();
+        LevelScenes.WriteLevels(new[] { ".S....A.A#", "##########" });
+        int died = 0;
+        Bubble.OnDie += () => died++;
+        LevelScenes.Play();
+
+        // Both fire in the same frame, each its own shot, straight at the bubble resting at the start.
+        Rigidbody2D[] Flying() => Object.FindObjectsOfType<Projectile>().Select(p => p.GetComponent<Rigidbody2D>()).Where(r => r.velocity.x < 0).ToArray();
+        Assert.True(Until(() => Flying().Length == 2, 3));
+        Assert.All(Flying(), r => Assert.Equal(new Vector2(-5, 0), r.velocity));
+        Assert.True(Until(() => died == 1, 3));
+        Assert.Contains("bub_burst", SoundEngine.events);
+        // Pooled shots that hit the bubble or the wall come again at it after each respawn; none is lost.
+        Assert.True(Until(() => died == 4, 7));
+        Assert.DoesNotContain(Object.FindObjectsOfType<Projectile>(), p => p.GetComponent<Rigidbody2D>().velocity == Vector2.zero);
+        Assert.Empty(Host.exceptions);
+    }
+
+    [Fact]
     public void InChallengePlayTheGhostAppearsAtItsBlockAndHuntsTheBubble()
     {
         GameHost.Fresh();

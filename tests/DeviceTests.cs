@@ -135,7 +135,7 @@ public class DeviceTests
     {
         GameHost.Fresh();
         Scenes.StartRoot();
-        CurrentLevel.playType = PlayType.replay;
+        CurrentLevel.playType = PlayType.story;
         var (sprite, hide, appear) = Hints();
         Assert.False(appear.objectToControl.activeSelf);
 

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's 2D physics (Physics2D, Collider2D, BoxCollider2D, CircleCollider2D, Rigidbody2D,
 // RaycastHit2D, Collision2D, ContactPoint2D, ForceMode2D, LayerMask): point/circle/ray/circle-cast queries and
-// a fixed-step solver that moves bodies, pushes dynamic ones out of solid colliders (no bounce) and sends
-// OnCollisionEnter2D / OnTriggerEnter2D on new contacts. Boxes are handled as rounded boxes of radius 0 and
+// a fixed-step solver that moves bodies, pushes dynamic ones out of solid colliders they overlap, stops their
+// velocity into those they touch (no bounce) and sends OnCollisionEnter2D / OnTriggerEnter2D on new contacts. Boxes are handled as rounded boxes of radius 0 and
 // circles as rounded boxes of size 0; box against box is tested as world-aligned boxes.
 using System;
 using System.Collections.Generic;
@@ -315,8 +315,7 @@ namespace UnityEngine
                             if (depth <= 0f) continue;
                             moved += n * depth;
                             foreach (int m in mine) shapes[m].c += n * depth;
-                            float vn = Vector2.Dot(b.velocity, n);
-                            if (vn < 0f) b.velocity -= n * vn;
+                            Stop(b, n);
                         }
                     }
                 }
@@ -339,6 +338,8 @@ namespace UnityEngine
                     if (trigger ? depth <= 0f : depth <= -ContactOffset) continue;
                     var key = all[i].id < all[j].id ? (all[i], all[j]) : (all[j], all[i]);
                     now.Add(key);
+                    // As in the engine, the velocity a contact message sees has the collision response.
+                    if (!trigger) { Stop(owner[i], n); if (owner[j] != null) Stop(owner[j], -n); }
                     if (!touching.Contains(key)) events.Add((all[i], all[j], trigger, n, p));
                 }
             }
@@ -357,6 +358,13 @@ namespace UnityEngine
                 }
             }
             return true;
+        }
+
+        // Takes out the velocity a dynamic body has into a surface whose normal is n.
+        static void Stop(Rigidbody2D b, Vector2 n)
+        {
+            float vn = Vector2.Dot(b.velocity, n);
+            if (!b.isKinematic && vn < 0f) b.velocity -= n * vn;
         }
 
         static Collision2D Hit(Collider2D self, Collider2D other, Vector2 n, Vector2 p) => new Collision2D
