@@ -19,6 +19,7 @@ namespace I2.Loc
     {
         class Data { public string[] languages; public Dictionary<string, string[]> terms; }
 
+        const string LanguageKey = "I2 Language";
         static Data _data;
         static string _language;
         public static List<ILocalizationParamsManager> ParamManagers = new List<ILocalizationParamsManager>();
@@ -29,14 +30,16 @@ namespace I2.Loc
         static Data D => _data ??= JsonConvert.DeserializeObject<Data>(
             (Resources.Load<TextAsset>("I2Languages") ?? throw new InvalidOperationException("Resources/I2Languages.json is missing")).text);
 
-        // Starts on the first language of the data file; setting a known other language re-localizes everything.
+        // Starts on the language chosen last (kept in PlayerPrefs), else the first of the data file; setting a
+        // known other language keeps it and re-localizes everything.
         public static string CurrentLanguage
         {
-            get => _language ??= D.languages[0];
+            get => _language ??= Array.IndexOf(D.languages, PlayerPrefs.GetString(LanguageKey)) >= 0 ? PlayerPrefs.GetString(LanguageKey) : D.languages[0];
             set
             {
                 if (value == CurrentLanguage || Array.IndexOf(D.languages, value) < 0) return;
                 _language = value;
+                PlayerPrefs.SetString(LanguageKey, value);
                 LocalizeAll(true);
             }
         }

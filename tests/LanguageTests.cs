@@ -61,5 +61,14 @@ public class LanguageTests
         tutorials.SendMessage(message);
         Assert.Equal("Svep för att hoppa", Shown(page.GetComponentInChildren<TutorialMessage>().text));
         Assert.Empty(Host.exceptions);
+
+        // Started again, the game keeps the chosen language.
+        Host.Reset();
+        Scenes.StartRoot();
+        page = new GameObject("Page");
+        page.SetActive(false);
+        level = Label("Level/Number", page.transform);
+        page.SetActive(true);
+        Assert.Equal("Nivå 2", Shown(level));
     }
 }
