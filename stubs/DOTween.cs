@@ -236,8 +236,6 @@ namespace DG.Tweening
             t.active = false;
         }
 
-        public static void Complete(this Tween t) => t?.DoComplete();
-
         public static YieldInstruction WaitForCompletion(this Tween t) => new TweenWait(t);
     }
 

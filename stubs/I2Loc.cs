@@ -77,7 +77,6 @@ namespace I2.Loc
     public class Localize : MonoBehaviour
     {
         public string mTerm;
-        public string Term { get => mTerm; set => SetTerm(value); }
 
         void OnEnable() => OnLocalize(true);
 

@@ -106,4 +106,4 @@ namespace Rewired
 }
 
 // The namespace is imported by src (HideInControllerMode) and nothing from it is used.
-namespace Rewired.Data { public class UserData { } }
+namespace Rewired.Data { }

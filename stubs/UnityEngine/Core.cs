@@ -43,9 +43,7 @@ namespace UnityEngine
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, true);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
             => Instantiate(original, parent, false, t => { t.position = position; t.rotation = rotation; });
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
@@ -193,8 +191,6 @@ namespace UnityEngine
             return list.ToArray();
         }
         public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
@@ -218,8 +214,6 @@ namespace UnityEngine
         internal override void SetName(string value) { if (go != null) go.name = value; else base.SetName(value); }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             var all = GetComponentsInChildren<T>(includeInactive);
@@ -247,8 +241,6 @@ namespace UnityEngine
             }
             return default;
         }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-            => go.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -285,11 +277,6 @@ namespace UnityEngine
             Lifecycle.coroutines.Add(cr);
             cr.Step();
             return cr;
-        }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var cr in Lifecycle.coroutines.ToArray()) if (cr.owner == this && cr.stack.Contains(routine)) cr.Stop();
         }
         public void StopAllCoroutines()
         {
@@ -345,7 +332,6 @@ namespace UnityEngine
         }
         public Vector3 up { get => rotation * new Vector3(0, 1, 0); set => rotation = FromTo(new Vector3(0, 1, 0), value); }
         public Vector3 right { get => rotation * new Vector3(1, 0, 0); set => rotation = FromTo(new Vector3(1, 0, 0), value); }
-        public Vector3 forward { get => rotation * new Vector3(0, 0, 1); set => rotation = FromTo(new Vector3(0, 0, 1), value); }
 
         public Transform parent { get => _parent; set => SetParent(value, true); }
         public int childCount => children.Count;
@@ -571,7 +557,6 @@ namespace UnityEngine
         // As in Unity, the fixed step is kept at 0.0001 or more (a pause that sets 0 gets that).
         static float _fixedDeltaTime = 0.02f;
         public static float fixedDeltaTime { get => _fixedDeltaTime; set => _fixedDeltaTime = Math.Max(value, 0.0001f); }
-        public static float fixedTime => _fixedTime;
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
@@ -678,9 +663,6 @@ namespace UnityEngine
             }
             return condition();
         }
-
-        /// <summary>Sends OnApplicationPause to every live MonoBehaviour.</summary>
-        public static void ApplicationPause(bool paused) => Lifecycle.Broadcast("OnApplicationPause", paused);
 
         /// <summary>Destroys every object and drops the engine's static state.</summary>
         public static void Reset()

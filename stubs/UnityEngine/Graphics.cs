@@ -19,7 +19,6 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
-        public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
         public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
         public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
@@ -62,7 +61,6 @@ namespace UnityEngine
         Material _shared;
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
 
         // A renderer in a scene has a material; one is made on first read if none was assigned.
         public Material sharedMaterial { get => _shared ??= new Material(); set => _shared = value; }
@@ -204,10 +202,7 @@ namespace UnityEngine
         }
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
+    public class Shader : Object { }
 
     // Named properties in a dictionary; color is "_Color".
     public class Material : Object
@@ -229,20 +224,15 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => _props[name] = value;
         public Color GetColor(string name) => _props.TryGetValue(name, out var v) ? (Color)v : Color.white;
         public void SetTexture(string name, Texture value) => _props[name] = value;
-        public Texture GetTexture(string name) => _props.TryGetValue(name, out var v) ? (Texture)v : null;
-        public void SetFloat(string name, float value) => _props[name] = value;
-        public float GetFloat(string name) => _props.TryGetValue(name, out var v) ? (float)v : 0f;
     }
 
     public class LineRenderer : Renderer
     {
         Vector3[] _positions = { Vector3.zero, new Vector3(0, 0, 1) };
         public float widthMultiplier { get; set; } = 1f;
-        public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public bool useWorldSpace { get; set; } = true;
 
         public int positionCount
         {
@@ -250,19 +240,9 @@ namespace UnityEngine
             set => Array.Resize(ref _positions, Math.Max(0, value));
         }
 
-        public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-        public Vector3 GetPosition(int index) => _positions[index];
-
         // Copies as many as fit in positionCount; the count is not changed.
         public void SetPositions(Vector3[] positions) =>
             Array.Copy(positions, _positions, Math.Min(positions.Length, _positions.Length));
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, _positions.Length);
-            Array.Copy(_positions, positions, n);
-            return n;
-        }
     }
 
     // Records its transform's position at the end of each frame while emitting (a new point once it
@@ -316,9 +296,6 @@ namespace UnityEngine
         readonly List<Sprite> _sprites = new List<Sprite>();
 
         public int particleCount { get; private set; }
-        public bool isPlaying { get; private set; } = true; // play on awake
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
         public void Clear() => particleCount = 0;
         public void Emit(int count) => particleCount += count;
 
@@ -357,7 +334,6 @@ namespace UnityEngine
             public int spriteCount => s._sprites.Count;
             public void AddSprite(Sprite sprite) => s._sprites.Add(sprite);
             public void RemoveSprite(int index) => s._sprites.RemoveAt(index);
-            public Sprite GetSprite(int index) => s._sprites[index];
         }
 
         // A constant curve keeps its value in both constantMin and constantMax.
@@ -366,7 +342,6 @@ namespace UnityEngine
             public float constantMin, constantMax;
             public MinMaxCurve(float constant) { constantMin = constantMax = constant; }
             public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
-            public float constant { get => constantMax; set => constantMin = constantMax = value; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
@@ -435,10 +410,6 @@ namespace UnityEngine
         public void SetTrigger(string name) => Enter(name, true);
         public void SetBool(string name, bool value) => _params[name] = value;
         public void SetFloat(string name, float value) => _params[name] = value;
-        public void SetInteger(string name, int value) => _params[name] = value;
-        public bool GetBool(string name) => _params.TryGetValue(name, out var v) && (bool)v;
-        public float GetFloat(string name) => _params.TryGetValue(name, out var v) ? (float)v : 0f;
-        public int GetInteger(string name) => _params.TryGetValue(name, out var v) ? (int)v : 0;
 
         public void Update(float deltaTime)
         {
@@ -474,11 +445,6 @@ namespace UnityEngine
         // Arrays are copied in and out, as in Unity.
         public Vector3[] vertices { get => (Vector3[])_vertices.Clone(); set => _vertices = (Vector3[])value.Clone(); }
         public Vector3[] normals { get => (Vector3[])_normals.Clone(); set => _normals = (Vector3[])value.Clone(); }
-        public int[] triangles
-        {
-            get => _subMeshes.SelectMany(t => t).ToArray();
-            set => _subMeshes = new List<int[]> { (int[])value.Clone() };
-        }
 
         public int subMeshCount
         {
@@ -504,7 +470,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         Mesh _mesh;
-        public Mesh sharedMesh { get => _mesh; set => _mesh = value; }
 
         // As in Unity, the first read copies the shared mesh into one this filter owns.
         public Mesh mesh
@@ -520,16 +485,12 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public class Canvas : Behaviour
-    {
-        public int sortingOrder { get; set; }
-    }
+    public class Canvas : Behaviour { }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     // A null camera means a screen-space overlay canvas, whose world units are screen pixels.
@@ -570,20 +531,8 @@ namespace UnityEngine.U2D
         public static event Action<string, Action<SpriteAtlas>> atlasRequested;
 
         static SpriteAtlasManager() { Host.onReset += () => atlasRequested = null; }
-
-        // For the host: asks the listeners for an atlas by tag, as the engine does when a sprite
-        // bound to an unloaded atlas is needed. False when nobody listens.
-        internal static bool Request(string tag, Action<SpriteAtlas> callback)
-        {
-            var handlers = atlasRequested;
-            handlers?.Invoke(tag, callback);
-            return handlers != null;
-        }
     }
 }
 
-namespace UnityEngine.Rendering
-{
-    // src only imports this namespace.
-    internal static class RenderingNamespace { }
-}
+// src only imports this namespace.
+namespace UnityEngine.Rendering { }

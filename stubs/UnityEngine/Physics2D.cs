@@ -17,13 +17,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] : "";
-        public static int NameToLayer(string name) => string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(names, name);
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
         /// <summary>Host: names a layer (the project's tag and layer settings).</summary>
         public static void SetLayerName(int layer, string name) => names[layer] = name ?? "";
     }
@@ -111,7 +104,6 @@ namespace UnityEngine
         public float distance { get; internal set; }
         public float fraction { get; internal set; }
         public Transform transform => collider ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider ? collider.attachedRigidbody : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider;
     }
 
@@ -126,7 +118,6 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }      // the other one
         public Collider2D otherCollider { get; internal set; } // the receiver's
         public ContactPoint2D[] contacts { get; internal set; }
-        public int contactCount => contacts.Length;
         public Rigidbody2D rigidbody => collider.attachedRigidbody;
         public GameObject gameObject => rigidbody ? rigidbody.gameObject : collider.gameObject;
         public Transform transform => gameObject.transform;

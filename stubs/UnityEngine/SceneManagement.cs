@@ -12,16 +12,13 @@ namespace UnityEngine.SceneManagement
     {
         public string name;
         public bool loaded, building;
-        public readonly List<GameObject> roots = new List<GameObject>();
     }
 
     public struct Scene
     {
         internal readonly SceneData data;
         internal Scene(SceneData data) { this.data = data; }
-        public string name => data?.name;
         public bool isLoaded => data != null && data.loaded;
-        public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects()
         {
             var list = new List<GameObject>();

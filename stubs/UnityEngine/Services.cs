@@ -80,11 +80,10 @@ namespace UnityEngine
         public override string ToString() => text;
     }
 
-    /// Loads TextAssets from files under rootFolder (any extension, path given without it); other assets the host registers.
+    /// Loads TextAssets from files under rootFolder (any extension, path given without it); no other assets.
     public static class Resources
     {
         static string _rootFolder;
-        static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
         /// Set by the host; default: the "Resources" folder next to Game.csproj, found by walking up from the
         /// current directory and from the app's base directory.
@@ -102,9 +101,6 @@ namespace UnityEngine
             set => _rootFolder = value;
         }
 
-        /// Host-facing: makes Load/LoadAll return this asset (e.g. a SpriteAtlas) at this path.
-        public static void Register(string path, Object asset) => _assets[path.Trim('/')] = asset;
-
         public static T Load<T>(string path) where T : Object => Find<T>(path, false).FirstOrDefault();
         public static T[] LoadAll<T>(string path) where T : Object => Find<T>(path, true).ToArray();
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
@@ -114,8 +110,6 @@ namespace UnityEngine
             path = (path ?? "").Replace('\\', '/').Trim('/');
             bool Match(string rel) => string.Equals(rel, path, StringComparison.OrdinalIgnoreCase)
                 || all && (path == "" || rel.StartsWith(path + "/", StringComparison.OrdinalIgnoreCase));
-            foreach (var kv in _assets.OrderBy(kv => kv.Key, StringComparer.Ordinal))
-                if (kv.Value is T t && Match(kv.Key)) yield return t;
             var root = rootFolder;
             if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || root == null || !Directory.Exists(root)) yield break;
             foreach (var file in Directory.GetFiles(root, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
@@ -136,15 +130,10 @@ namespace UnityEngine
         public static void Log(object message) => sink?.Invoke(Text(message));
         public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => sink?.Invoke("Warning: " + Text(message));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => sink?.Invoke("Error: " + Text(message));
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogFormat(Object context, string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogWarningFormat(Object context, string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-        public static void LogErrorFormat(Object context, string format, params object[] args) => LogError(string.Format(format, args));
     }
 
     /// State set by the host (SetKey, SetMouseButton, mousePosition, touches); Down/Up compare with the previous frame.
@@ -231,12 +220,4 @@ namespace UnityEngine
     public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }
 
-namespace UnityEngine.Serialization
-{
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class FormerlySerializedAsAttribute : Attribute
-    {
-        public readonly string oldName;
-        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
-    }
-}
+namespace UnityEngine.Serialization { }
