@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine's 2D physics (Physics2D, Collider2D, BoxCollider2D, CircleCollider2D, Rigidbody2D,
 // RaycastHit2D, Collision2D, ContactPoint2D, ForceMode2D, LayerMask): point/circle/ray/circle-cast queries and
 // a fixed-step solver that moves bodies, pushes dynamic ones out of solid colliders they overlap, stops their
-// velocity into those they touch (no bounce) and sends OnCollisionEnter2D / OnTriggerEnter2D on new contacts. Boxes are handled as rounded boxes of radius 0 and
-// circles as rounded boxes of size 0; box against box is tested as world-aligned boxes.
+// velocity into those they touch (no bounce) and sends OnCollisionEnter2D / OnTriggerEnter2D on new contacts.
+// Boxes are handled as rounded boxes of radius 0 and circles as rounded boxes of size 0; box against box is
+// tested as world-aligned boxes.
 using System;
 using System.Collections.Generic;
 
