@@ -59,6 +59,22 @@ public class AnimateBubble2 : MonoBehaviour
         ShotTimeManager.OnEnterSlomo += HandleSlomo;
     }
 
+    private void OnDestroy()
+    {
+        Bubble.OnSpawn -= ResetMe;
+        Bubble.OnStartShot -= HandleStartShot;
+        Bubble.OnUnattach -= StartBeingInAir;
+        Bubble.OnEndAir -= HandleEndAir;
+        Bubble.OnHitWall -= UpdateAttachPosition;
+        Bubble.OnAttach -= UpdateAttachPosition;
+        Bubble.OnAfterMove -= HandleMove;
+        Bubble.OnHideAway -= ResetMe;
+        Bubble.OnBounce -= HandleBounce;
+        ShotManager.OnRegainShots -= HandleRegainShots;
+        ShotManager.OnUseAllShots -= HandleUseShots;
+        ShotTimeManager.OnEnterSlomo -= HandleSlomo;
+    }
+
     private void ResetMe()
     {
         _spriteRenderer.sprite = secondarySpriteRenderer.sprite = idleSprite;

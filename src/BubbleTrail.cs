@@ -41,6 +41,19 @@ public class BubbleTrail : MonoBehaviour
         ShotManager.OnRegainShots += HandleRegainShots;
     }
 
+    private void OnDestroy()
+    {
+        Bubble.OnStartShot -= HandleStartShot;
+        Bubble.OnHitWall -= HandleHitWall;
+        Bubble.OnEndAir -= HandleEndAir;
+        Bubble.OnAfterMove -= HandleMove;
+        Bubble.OnBounce -= HandleBounce;
+        Bubble.OnHideAway -= ResetMe;
+        Bubble.OnCorner -= HandleCorner;
+
+        ShotManager.OnRegainShots -= HandleRegainShots;
+    }
+
     private void HandleStartShot(Vector2 hit)
     {
         ResetMe();

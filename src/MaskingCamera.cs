@@ -49,11 +49,18 @@ public class MaskingCamera : MonoBehaviour
         applyMaterial.SetTexture(textureName, _renderTexture);
 
         // Takes an initial snapshot, then re-snaps on each section or background event. These
-        // handlers are not unsubscribed in this class.
+        // handlers are unsubscribed in OnDestroy.
         HandleSectionChange();
         LevelSection.OnSectionLoaded += HandleSectionChange;
         LevelSection.OnSectionChange += HandleSectionChange;
         Background.OnChange += HandleSectionChange;
+    }
+
+    private void OnDestroy()
+    {
+        LevelSection.OnSectionLoaded -= HandleSectionChange;
+        LevelSection.OnSectionChange -= HandleSectionChange;
+        Background.OnChange -= HandleSectionChange;
     }
 
     void HandleSectionChange()

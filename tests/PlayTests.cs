@@ -1,7 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>Jobs 6, 7 and 8 (play, finish, die) and the rules they rest on.</summary>
 public class PlayTests
@@ -188,6 +191,47 @@ public class PlayTests
         Assert.Contains(">00.50</color>", display.timeText.text);
         Assert.Equal("gemBefore", display.gemImages[1].sprite.name);
         Assert.True(Host.RunUntil(() => display.jumpImage.sprite?.name == "bestJumps", 2));
+        Assert.Empty(Host.exceptions);
+    }
+
+    static T Made<T>(Action<T> set, params Type[] types) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name, types);
+        go.SetActive(false);
+        var c = go.AddComponent<T>();
+        set(c);
+        go.SetActive(true);
+        return c;
+    }
+
+    static T Part<T>(Component c) where T : Component => LevelScenes.Child(c.gameObject, typeof(T).Name, typeof(T)).GetComponent<T>();
+
+    /// <summary>The targets of every static event the bubble's visuals listen to.</summary>
+    static object[] Listeners() => new[] { typeof(Bubble), typeof(ShotManager), typeof(ShotTimeManager), typeof(LevelSection), typeof(Background) }
+        .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+        .SelectMany(f => (f.GetValue(null) as Delegate)?.GetInvocationList() ?? new Delegate[0]).Select(d => d.Target).ToArray();
+
+    [Fact]
+    public void DestroyedBubbleVisualsLeaveTheStaticEvents()
+    {
+        GameHost.Fresh();
+        LevelScenes.Play();
+        var anim = Made<AnimateBubble2>(a => (a.secondarySpriteRenderer, a.highlight, a.jumpIndicator, a.blinkJuice) =
+            (Part<SpriteRenderer>(a), Part<SpriteRenderer>(a), Part<SpriteRenderer>(a), Host.Prefab("Blink")), typeof(SpriteRenderer));
+        var trail = Made<BubbleTrail>(t => (t.target, t.childParticleSystem, t.trailOutline) =
+            (bubble.transform, Part<ParticleSystem>(t), Part<LineRenderer>(t)), typeof(LineRenderer));
+        var mask = Made<MaskingCamera>(m => (m.renderTextureName, m.renderTextureDescriptor, m.applyMaterial, m.textureName) =
+            ("Mask", new RenderTexture(1, 1, 0), new Material(), "_Mask"), typeof(Camera));
+        Assert.Subset(Listeners().ToHashSet(), new object[] { anim, trail, mask }.ToHashSet());
+
+        foreach (var c in new Component[] { anim, trail, mask }) Object.Destroy(c.gameObject);
+        Host.Frame();
+        var (rotation, at) = (anim.transform.rotation, trail.transform.position);
+        LevelScenes.Shoot(UpRight);
+        Background.OnChange?.Invoke();
+        Host.Run(0.3f);
+        Assert.Equal((rotation, at), (anim.transform.rotation, trail.transform.position));
+        Assert.Empty(Listeners().Intersect(new object[] { anim, trail, mask }));
         Assert.Empty(Host.exceptions);
     }
 }
