@@ -66,10 +66,12 @@ public class AnimateBubble : MonoBehaviour
             _child.localScale = Vector3.one * Mathf.Lerp(startSize, endSize, fadeCurve.Evaluate(t / fadeTime));
             yield return null;
         }
+        _child.localScale = Vector3.one * Mathf.Lerp(startSize, endSize, fadeCurve.Evaluate(1));
     }
 
     private void OnDestroy()
     {
+        InSceneLevel.OnStartLevelTransition -= HandleStartLevelTransition;
         trailMaterial.SetColor("_Color", Color.white);
         particleMaterial.SetColor("_TintColor", Color.white);
         slimeMaterial.SetColor("_TintColor", Color.white);

@@ -517,7 +517,7 @@ public class Bubble : MonoBehaviour {
         // COMPONENT: Bouncy
         // Trigger on proper direction
         Bouncy bouncy = col.gameObject.GetComponent <Bouncy>();
-        if (bouncy && Vector2.Angle (col.contacts[0].normal, bouncy.direction) < bouncy.inAngleFromDirection) {
+        if (bouncy && col.contacts.Length > 0 && Vector2.Angle (col.contacts[0].normal, bouncy.direction) < bouncy.inAngleFromDirection) {
             _isOffCourse = true;
             bouncy.TriggerBouncy ();
             return;
@@ -759,7 +759,9 @@ public class Bubble : MonoBehaviour {
         UnAttach (Vector2.zero);
         SoftReset ();
         transform.position = transform.position + Vector3.right * 100f;
-        ExitWater ();
+        if (isInWater) {
+            ExitWater ();
+        }
         isHidden = true;
 
         if(OnHideAway != null)

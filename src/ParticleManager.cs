@@ -28,8 +28,10 @@ public class ParticleManager : MonoBehaviour
         {
             StartCoroutine(EmitOverTime(count, overTime));
         }
-
-        _particleSystem.Emit(count);
+        else
+        {
+            _particleSystem.Emit(count);
+        }
     }
 
     private IEnumerator EmitOverTime(int count, float overTime)

@@ -38,9 +38,9 @@ public class Projectile : MonoBehaviour
         // of 0, so the collider is off.
         _collider.enabled = Mathf.Abs(_rigidbody.velocity.x) + Mathf.Abs(_rigidbody.velocity.y) > 0f;
         var targetScale = Vector3.one;
-        // Speed stretch is skipped while a tween targets this transform. The target then stays at
-        // one.
-        if (!DOTween.IsTweening(transform))
+        // Speed stretch is skipped while a tween targets the sprite's transform. The target then
+        // stays at one.
+        if (!DOTween.IsTweening(spriteRenderer.transform))
         {
             float velocity = _rigidbody.velocity.magnitude;
             targetScale = new Vector3(1f + airVelocityStretchX * velocity, 1f + airVelocityStretchY * velocity, 1f);
@@ -79,7 +79,7 @@ public class Projectile : MonoBehaviour
         }
         Audio.Event("e_spit_fire_hit", gameObject);
         BubbleParticles.instance.Emit(10, (Vector2) transform.position,
-            Quaternion.LookRotation(Vector3.forward, _velocityBeforeCollision).eulerAngles, particleSpeed, 0.5f);
+            Quaternion.LookRotation(Vector3.forward, _velocityBeforeCollision).eulerAngles, particleSpeed, particleSpread);
         _collider.enabled = false;
         gameObject.SetActive(false);
     }

@@ -154,7 +154,7 @@ public class ShotManager : MonoBehaviour
         {
             OnStartSwipe?.Invoke();
             inputStartPosition = controllerMode ? -1000 * Vector2.one : touchInputHandler.touchPosition;
-            _lastFrameDirection = inputStartPosition;
+            _lastFrameDirection = Vector2.zero;
             if (DEBUG) Debug.Log(AppleTvControllerManager.instance.lastActiveController.name);
             if (DEBUG && joystick != null) Debug.Log(joystick.hardwareTypeGuid);
             
@@ -212,7 +212,8 @@ public class ShotManager : MonoBehaviour
             {
                 shotIsSuccesful = Bubble.instance.Jump(_currentDirectionNormalized * magnitude);
                 normalJumps--;
-                OnUseAllShots?.Invoke();
+                if (normalJumps == 0)
+                    OnUseAllShots?.Invoke();
             }
 
             Trajectory.instance.StopRender(shotIsSuccesful);

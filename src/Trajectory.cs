@@ -230,14 +230,14 @@ public class Trajectory : MonoBehaviour
         if (shotInfo.shotType == ShotType.normal)
         {
             _material.color = ShotManager.instance.normalJumps > 0 ? activeColor : inactiveColor;
-            _lineRenderer.positionCount = i+1;
+            _lineRenderer.positionCount = Mathf.Min(i+1, vertexCount);
             _lineRenderer.SetPositions(positions);
             return shotInfo;
         }
         else
         {
             _material.color = inactiveColor;
-            _lineRenderer.positionCount = i+1;
+            _lineRenderer.positionCount = Mathf.Min(i+1, vertexCount);
             _lineRenderer.SetPositions(positions);
             shadowBirdie.position = 100 * Vector3.one;
             return shotInfo;
