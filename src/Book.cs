@@ -161,7 +161,7 @@ public class Book : MonoBehaviour {
             Audio.Event("i_flip_page_loop_start");
             
         }
-        else if (Input.GetMouseButtonUp(0))
+        else if (Input.GetMouseButtonUp(0) && _isPageGrabbed)
         {
             //  Take last few positions into account
 

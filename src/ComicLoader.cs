@@ -24,6 +24,12 @@ public class ComicLoader : MonoBehaviour
 		    InSceneLevel.OnSceneVisible += MakeReady;
 	    }
 
+    private void OnDestroy()
+    {
+        InSceneLevel.OnEndComic -= MakeReady;
+        InSceneLevel.OnSceneVisible -= MakeReady;
+    }
+
     private void MakeReady()
     {
         previousComicLevel = -1;

@@ -19,6 +19,12 @@ public class Progress : MonoBehaviour
         InSceneComic.OnSetVisible += HandleLoadComic;
     }
 
+    private void OnDestroy()
+    {
+        ComicLoader.OnComicProgressionReady -= HandleComicProgressionReady;
+        InSceneComic.OnSetVisible -= HandleLoadComic;
+    }
+
     private void Update()
     {
         switch (_state)
@@ -41,8 +47,7 @@ public class Progress : MonoBehaviour
 
     private void HandleComicProgressionReady()
     {
-        Clear();
-        SetState(State.none);
+        MakeLevelProgressionDots();
     }
 
     private void MakeLevelProgressionDots()

@@ -157,7 +157,7 @@ public class ScrollWheelSwiper : MonoBehaviour, IInitializePotentialDragHandler,
             _letGoVelocity += _velocities[i];
         }
 
-        _letGoVelocity = _letGoVelocity / _velocities.Count;
+        _letGoVelocity = _velocities.Count > 0 ? _letGoVelocity / _velocities.Count : 0;
         _velocities.Clear();
         
         SetState(State.inMotion);

@@ -44,6 +44,12 @@ public class SwipeMenus : MonoBehaviour, IInitializePotentialDragHandler, IBegin
     wideScreenToggle.OnInit += HandleWideScreenToggleInit;
   }
 
+  private void OnDestroy()
+  {
+    ScrollWheelTile.OnPress -= HandleTilePress;
+    SelectableSwiper.OnSelected -= IncreasePosition;
+  }
+
   private void HandleWideScreenToggleInit()
   {
     xIntervals = wideScreenToggle.GetComponent<RectTransform>().rect.width;

@@ -216,4 +216,42 @@ public class ComicTests
         Assert.InRange(book.transition, 0.9f, 1.2f);
         Assert.Empty(Host.exceptions);
     }
+
+    [Fact]
+    public void AReleaseWithoutAGrabTurnsNoPage()
+    {
+        GameHost.Fresh();
+        var root = new GameObject("Comic");
+        root.SetActive(false);
+        Scenes.Add<AppleTvControllerManager>("AppleTvControllerManager", root.transform);
+        var book = AddBook(root.transform, Strip(new LevelInfo(1, 0)), false);
+        root.SetActive(true);
+        foreach (var page in book.GetComponentsInChildren<Page>()) page.initialBookState = Book.State.inactive;
+        Host.Frame();
+
+        Input.mousePosition = new Vector3(0.2f * Screen.width, Screen.height / 2f);
+        Input.SetMouseButton(0, true);
+        Host.Frame();
+        Input.SetMouseButton(0, false);
+        Host.Run(0.5f);
+        Assert.Equal(0, Count("i_flip_page_next"));
+        Assert.InRange(book.transition, -0.1f, 0.1f);
+        Assert.Empty(Host.exceptions);
+    }
+
+    [Fact]
+    public void ALevelShowsADotPerLevelOfItsComicSequence()
+    {
+        GameHost.Fresh();
+        LevelScenes.WriteLevels(new[] { "#S....E#", "########" }, new[] { "#S....E#", "########" });
+        LevelScenes.levelExtras = _ =>
+        {
+            var progress = Scenes.Add<Progress>("Progress");
+            progress.progressDotParent = progress.transform;
+            progress.progressDotPrefab = Host.Prefab("Dot", go => go.AddComponent<ProgressionDot>().innerDot = go.AddComponent<Image>());
+        };
+        LevelScenes.Play(PlayType.story);
+        Assert.Equal(2, Object.FindObjectOfType<Progress>().GetComponentsInChildren<ProgressionDot>().Length);
+        Assert.Empty(Host.exceptions);
+    }
 }

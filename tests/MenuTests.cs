@@ -229,4 +229,27 @@ public class MenuTests
         Assert.Equal("0% complete", progress.localize.GetComponent<Text>().text);
         Assert.Empty(Host.exceptions);
     }
+
+    [Fact]
+    public void AReloadedMenuAnswersASwiperOnceAndAWheelReleasedUndraggedStaysFinite()
+    {
+        StartGame();
+        Scenes.menu.unloadStrategy = UnloadStrategy.unloadAndFadeOut;
+        SceneLoader.instance.ReplaceScene(Scenes.menu);
+        Assert.True(Host.RunUntil(() => SceneBehaviour.current.mySceneSO == Scenes.menu && !SceneLoader.instance.isWorking, 3));
+        new GameObject("Swiper").AddComponent<SelectableSwiper>().OnSelect(null);
+        Assert.Equal(1, SoundEngine.events.Count(e => e == "ui_swipe_belly"));
+
+        // A wheel drag that ends before any drag move.
+        placer.angleBetween = 72;
+        var wheel = UI<ScrollWheelSwiper>("Wheel", placer.transform);
+        (wheel.tilePlacer, wheel.rectTransform, wheel.drag) = (placer, (RectTransform)wheel.transform, 0.9f);
+        var drag = new PointerEventData(EventSystem.current);
+        wheel.OnInitializePotentialDrag(drag);
+        wheel.OnBeginDrag(drag);
+        wheel.OnEndDrag(drag);
+        Host.Run(0.2f);
+        Assert.False(float.IsNaN(wheel.rectTransform.rotation.w));
+        Assert.Empty(Host.exceptions);
+    }
 }
