@@ -12,6 +12,8 @@ public class CreditsEchelon : Echelon
     void OnEnable()
     {
         splashImage.transform.localScale = Vector3.zero;
+        if (isActive && defaultSelectedObject)
+            defaultSelectedObject.Select();
     }
 
     public override void SetTransition(float newTransition)

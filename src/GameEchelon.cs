@@ -46,7 +46,7 @@ public class GameEchelon : Echelon
     {
         _isClicked = true;
         Audio.Event("ui_select_general_bird");
-        magnifyingThingy.DOPunchScale(-.1f * Vector3.one, .3f, 10, 1).WaitForCompletion();
+        yield return magnifyingThingy.DOPunchScale(-.1f * Vector3.one, .3f, 10, 1).WaitForCompletion();
         SceneLoader.instance.LoadScene(sceneSO, true);
         yield return null;
         _isClicked = false;

@@ -46,6 +46,7 @@ public class Page : MonoBehaviour {
     public float updateWindowMax;
     private float _stateTime;
     private State _state;
+    private bool _isLeavingView;
     private Mesh _mesh;
     private Vector3[] _orgVertices;
     private Mesh _meshBack;
@@ -116,7 +117,14 @@ public class Page : MonoBehaviour {
         }
         else if (_state != State.offView && (transition > updateWindowMax || transition < updateWindowMin))
         {
-            StartCoroutine(OutOfViewCr());
+            if (!_isLeavingView)
+                StartCoroutine(OutOfViewCr());
+            _isLeavingView = true;
+        }
+        else if (_isLeavingView)
+        {
+            StopAllCoroutines();
+            _isLeavingView = false;
         }
         else if (_state == State.offView && transition < 1 && transition > 0)
         {

@@ -4,7 +4,7 @@ using UnityEngine;
 public class ReminderOkButton : MonoBehaviour
 {
     Sequence _sequence;
-    void Awake()
+    void OnEnable()
     {
         _sequence = DOTween.Sequence();
         _sequence.Append(transform.DOScale(1.05f, 0.3f)).SetEase(Ease.InOutSine);

@@ -90,11 +90,14 @@ public class SceneButton : MonoBehaviour
 
     private void Update()
     {
+#if UNITY_ANDROID
         if (triggerOnEscapeAndroidOnly && Input.GetKeyDown(KeyCode.Escape))
         {
             if (!canvasGroupDependent || canvasGroupDependent.interactable)
                 Click();
         }
+        else
+#endif
         if (triggerOnEscape && Input.GetKeyDown(KeyCode.Escape))
         {
             if (!canvasGroupDependent || canvasGroupDependent.interactable)

@@ -16,7 +16,6 @@ public class ScrollWheelTilePlacer : MonoBehaviour
   public GameObject tilePrefab;
   public MenuItemSO[] menuItemSOs;
 
-  private int[] _positions = new[]{0, -1, -2, -3, -4};
   private List<ScrollWheelTile> _scrollWheelTiles = new List<ScrollWheelTile>();
 
   private void Awake ()
@@ -28,7 +27,7 @@ public class ScrollWheelTilePlacer : MonoBehaviour
   {
     for (var menuItemSOIndex = 0; menuItemSOIndex < menuItemSOs.Length; menuItemSOIndex++)
     {
-      var placement = _positions[menuItemSOIndex];
+      var placement = -menuItemSOIndex;
       
       var scrollWheelTile = SimplePool.Spawn(tilePrefab, transform.position, Quaternion.identity).GetComponent<ScrollWheelTile>();
       scrollWheelTile.transform.SetParent(transform, false);

@@ -45,12 +45,14 @@ public class StatsScroll : MonoBehaviour, IInitializePotentialDragHandler, IBegi
           newTargetY = Mathf.Clamp(Mathf.Round((content.anchoredPosition.y / yIntervals) + (_deltay * Time.deltaTime) * speedFactor), originalTargetY / yIntervals - 1, originalTargetY / yIntervals + 1) * yIntervals;
           newTargetY = Mathf.Clamp(newTargetY, -content.sizeDelta.y, 0);
 
-          _targetPosition = new Vector2(newTargetY, content.anchoredPosition.y);
+          _targetPosition = new Vector2(content.anchoredPosition.x, newTargetY);
         }
         break;
       default:
         throw new ArgumentOutOfRangeException();
     }
+
+    _deltay = 0;
   }
   
   public void OnInitializePotentialDrag(PointerEventData eventData)

@@ -50,6 +50,7 @@ public class TutorialManager : MonoBehaviour
     {
         if (_currentLevelTutorial)
         {
+            StopAllCoroutines();
             ClearMessages();
             _currentLevelTutorial.EndTutorial();
             _currentLevelTutorial = null;
