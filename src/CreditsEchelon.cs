@@ -9,11 +9,10 @@ public class CreditsEchelon : Echelon
     [Header("References")]
     public Image splashImage;
 
-    void OnEnable()
+    protected override void OnEnable()
     {
+        base.OnEnable();
         splashImage.transform.localScale = Vector3.zero;
-        if (isActive && defaultSelectedObject)
-            defaultSelectedObject.Select();
     }
 
     public override void SetTransition(float newTransition)

@@ -39,7 +39,7 @@ public abstract class Echelon : MonoBehaviour
             defaultSelectedObject.Select();
     }
 
-    private void OnEnable()
+    protected virtual void OnEnable()
     {
         if (isActive) {
             if (defaultSelectedObject)
