@@ -102,6 +102,9 @@ public class AppearOnController : MonoBehaviour
                     if (immediate)
                     {
                         objectToControl.SetActive(true);
+                        objectToControl.transform.DOKill();
+                        Vector3 position = objectToControl.transform.position;
+                        objectToControl.transform.position = new Vector3(_startPos.x, position.y, position.z);
                     }
                     else
                     {

@@ -13,6 +13,12 @@ public class HideInControllerMode : MonoBehaviour {
         HandleControllerChange(AppleTvControllerManager.instance.lastActiveController);
     }
 
+    private void OnDisable() {
+        if (ReInput.isReady) {
+            ReInput.controllers.RemoveLastActiveControllerChangedDelegate(HandleControllerChange);
+        }
+    }
+
     private void HandleControllerChange(Controller controller) {
         switch (controller.type) {
             case ControllerType.Keyboard:

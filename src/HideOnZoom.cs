@@ -30,6 +30,10 @@ public class HideOnZoom : MonoBehaviour {
         _canvasGroup.alpha = 0;
     }
 
+    void OnDestroy() {
+        DeveloperMode.OnHideUI -= HandleHideUi;
+    }
+
     private void FadeIn() {
         if (_isDevDisabled) {
             return;

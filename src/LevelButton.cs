@@ -201,6 +201,10 @@ public class LevelButton: MonoBehaviour {
 			if (isCompletedPreviousLevel){
 				starImage.enabled = false;
 				StartCoroutine(RedrawSpriteCr());
+			} else{
+				_isLocked = true;
+				starImage.enabled = false;
+				lockedImage.enabled = true;
 			}
 		} else if (ProgressLoaderSaver.GetLevelProgress(new LevelInfo(levelInfo.worldNum, levelInfo.levelNum - 1))
 		                              .levelStats.isCompleted){

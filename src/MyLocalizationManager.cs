@@ -18,6 +18,11 @@ public class MyLocalizationManager : MonoBehaviour, ILocalizationParamsManager
         LocalizationManager.LocalizeAll(true);
     }
 
+    private void OnDestroy()
+    {
+        LocalizationManager.ParamManagers.Remove(this);
+    }
+
     IEnumerator Start()
     {
         yield return null;

@@ -25,6 +25,14 @@ public class Pointer : MonoBehaviour
         ReInput.controllers.AddLastActiveControllerChangedDelegate(OnLastControllerChanged);
     }
 
+    private void OnDestroy()
+    {
+        if (ReInput.isReady)
+        {
+            ReInput.controllers.RemoveLastActiveControllerChangedDelegate(OnLastControllerChanged);
+        }
+    }
+
     private IEnumerator  Start()
     {
         yield return null;

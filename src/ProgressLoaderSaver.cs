@@ -270,12 +270,12 @@ public static class ProgressLoaderSaver
             }
         }
 
-        // Weighted sum of four ratios. Example: 40 levels, 20 challenges, 240 gems and 80 super
-        // gems give 40/80*0.6 + 20/80*0.2 + 240/480*0.2 + 80/160*0.1 = 0.3 + 0.05 + 0.1 + 0.05 =
-        // 0.5.
+        // Weighted sum of four ratios whose weights add up to 1. Example: 40 levels, 20 challenges,
+        // 240 gems and 80 super gems give 40/80*0.5 + 20/80*0.2 + 240/480*0.2 + 80/160*0.1 =
+        // 0.25 + 0.05 + 0.1 + 0.05 = 0.45.
         var maxLevels = 80f;
         _totalProgress.totalPercentage =
-                _totalProgress.totalLevelsCompleted / maxLevels * 0.6f +
+                _totalProgress.totalLevelsCompleted / maxLevels * 0.5f +
                 _totalProgress.totalChallengesCompleted / maxLevels * 0.2f +
                 _totalProgress.totalGemsCollected / (maxLevels * 6) * 0.2f +
                 (_totalProgress.totalSuperGemsCollected / (maxLevels * 2)) * 0.1f;
@@ -312,10 +312,11 @@ public static class ProgressLoaderSaver
             }
         }
 
-        // One-time migration guarded by a single PlayerPrefs flag: the first load with the flag
-        // unset runs InjectChallengeHearts on every entry of the loaded slot, saves, then sets the
-        // flag.
-        if (PlayerPrefs.GetInt("NewChallengeHearts", 0) == 0)
+        // One-time migration guarded by a PlayerPrefs flag per slot (NewChallengeHearts,
+        // NewChallengeHearts2, NewChallengeHearts3): the first load of a slot with its flag unset
+        // runs InjectChallengeHearts on every entry of the slot, saves, then sets the flag.
+        var heartsFlag = PROGRESS_PLAYERPREFS[currentSaveFile].Replace("Progress", "NewChallengeHearts");
+        if (PlayerPrefs.GetInt(heartsFlag, 0) == 0)
         {
             Debug.Log("updating old challenge hearts!");
             foreach (var p in _progress.progresses)
@@ -324,7 +325,7 @@ public static class ProgressLoaderSaver
             }
             SaveProgress();
 
-            PlayerPrefs.SetInt("NewChallengeHearts", 1);
+            PlayerPrefs.SetInt(heartsFlag, 1);
         }
     }
 
@@ -355,8 +356,8 @@ public static class ProgressLoaderSaver
     }
 
     /// <summary>
-    /// Returns false with fresh empty progress when the file is absent, false when reading or
-    /// parsing throws, and true otherwise.
+    /// Returns false with fresh empty progress when the file is absent or reading or parsing
+    /// throws, and true otherwise; an empty file also gives fresh empty progress.
     /// </summary>
     private static bool LoadProgressDisk()
     {
@@ -384,12 +385,14 @@ public static class ProgressLoaderSaver
                         Debug.Log(s);
                     }
 
-                    _progress = JsonUtility.FromJson<ProgressInfo>(s);
+                    _progress = JsonUtility.FromJson<ProgressInfo>(s) ?? new ProgressInfo();
                 }
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            Debug.LogError("Failed to read progress from " + progressFilePath + ": " + e.Message);
+            _progress = new ProgressInfo();
             return false;
         }
 
@@ -484,7 +487,7 @@ public static class ProgressLoaderSaver
 
     /// <summary>
     /// PlayerPrefs.DeleteAll removes every key, including all slots, the slot index and the
-    /// NewChallengeHearts flag.
+    /// NewChallengeHearts flags.
     /// </summary>
     public static void ResetProgress()
     {
@@ -540,11 +543,12 @@ public static class ProgressLoaderSaver
     }
 
     /// <summary>
-    /// One file under Application.persistentDataPath, used by all save slots.
+    /// One file per save slot under Application.persistentDataPath, named after the slot's
+    /// PlayerPrefs key: progress.json, progress2.json, progress3.json.
     /// </summary>
     private static string GetProgressPath()
     {
-        return GetRootDirectory() + "/progress.json";
+        return GetRootDirectory() + "/" + PROGRESS_PLAYERPREFS[currentSaveFile].ToLowerInvariant() + ".json";
     }
 
     private static string GetRootDirectory()

@@ -32,12 +32,13 @@ public class SonyLevelButton : MonoBehaviour
     {
       heartImage.enabled = false;
       lockImage.enabled = true;
-      button.interactable = false;
+      button.interactable = true;
     }
   }
 
   private void HandleClick()
   {
+    if (!lockImage.enabled) return;
     lockImage.transform.DOPunchRotation(30f * Vector3.forward, 0.5f);
     Audio.Event("ui_lock_locked");
   }

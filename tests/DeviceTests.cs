@@ -153,5 +153,12 @@ public class DeviceTests
         Host.Run(0.6f);
         Assert.False(appear.objectToControl.activeSelf);
         Assert.Empty(Host.exceptions);
+
+        // A disabled hint canvas no longer follows the controller, and catches up when enabled again.
+        hide.gameObject.SetActive(false);
+        ReInput.controllers.SetLastActiveController(new Joystick("Pad", Guid.NewGuid()));
+        Assert.True(hide.canvas.enabled);
+        hide.gameObject.SetActive(true);
+        Assert.False(hide.canvas.enabled);
     }
 }

@@ -67,6 +67,17 @@ public class LevelDataRuleTests
     }
 
     [Fact]
+    public void AnUnreadableLevelFileGivesNoBlueprintAndTheOthersStillLoad()
+    {
+        var dir = GameHost.Fresh();
+        File.WriteAllText(Path.Combine(WriteOldCopy(dir, 5), "Blueprint001.json"), "");
+        GameHost.Features();
+
+        Assert.Equal("Old copy", BlueprintHolder.GetBlueprint(new LevelInfo(1, 0)).blueprintInfo.title);
+        Assert.Null(BlueprintHolder.GetBlueprint(new LevelInfo(1, 1)));
+    }
+
+    [Fact]
     public void WithoutLocalStorageLevelsComeFromResourcesAlone()
     {
         var dir = GameHost.Fresh();

@@ -255,6 +255,44 @@ public class LevelSelectTests
         Assert.Empty(Host.exceptions);
     }
 
+    [Fact]
+    public void ALaterWorldsFirstLevelIsLockedUntilThePreviousWorldsLastLevelIsDone()
+    {
+        var dir = GameHost.Fresh();
+        CurrentLevelTests.GiveWorld(dir, 2, 2);
+        GiveProgress(dir, new LevelInfo(1, 0), new LevelInfo(1, 0));
+        var locked = Open(new LevelSlice { worlds = new[] { 1, 2 }, numLevelsInWorld = 1 }).GetLevelButtonSpawner(2).GetLevelButton(new LevelInfo(2, 0));
+        Assert.True(locked.lockedImage.enabled);
+
+        locked.Click();
+        Assert.Equal("ui_lock_locked", SoundEngine.events.Last());
+        Assert.Equal(new LevelInfo(1, 0), CurrentLevel.levelInfo);
+    }
+
+    [Fact]
+    public void TheBonusLevelButtonGivesLockedFeedbackOnlyWhileLocked()
+    {
+        GameHost.Fresh();
+        GameHost.Features().showSonyLevel = true;
+        var go = new GameObject("Bonus");
+        go.SetActive(false);
+        var bonus = go.AddComponent<SonyLevelButton>();
+        bonus.button = Ui<Button>("Button", go.transform);
+        bonus.heartImage = Ui<Image>("Heart", go.transform);
+        bonus.lockImage = Ui<Image>("Lock", go.transform);
+        go.SetActive(true);
+        var tap = new PointerEventData(null);
+
+        bonus.button.OnPointerClick(tap);
+        Assert.Equal(new[] { "ui_lock_locked" }, SoundEngine.events);
+
+        for (var i = 0; i < 16; i++) ProgressLoaderSaver.CompleteLevel(new LevelInfo(1, i), ProgressTests.Run(5, 3, true, false, false), false);
+        go.SetActive(false);
+        go.SetActive(true);
+        bonus.button.OnPointerClick(tap);
+        Assert.Single(SoundEngine.events);
+    }
+
     static void Drag(SwipeWorlds swipe, Vector2 step, int frames)
     {
         var e = new PointerEventData(EventSystem.current) { position = new Vector2(W / 2, H / 2) };

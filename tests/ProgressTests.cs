@@ -33,7 +33,7 @@ public class ProgressTests
         Assert.Equal((1, 1, 4, 2, 3, 4f), (world.levelsCompleted, world.challengesCompleted, world.gems, world.superGems, world.totalJumps, world.totalTime));
         var total = ProgressLoaderSaver.GetTotalProgress();
         Assert.Equal(1, total.totalLevelsCompleted);
-        Assert.Equal(1 / 80f * 0.6f + 1 / 80f * 0.2f + 4 / 480f * 0.2f + 2 / 160f * 0.1f, total.totalPercentage, 5);
+        Assert.Equal(1 / 80f * 0.5f + 1 / 80f * 0.2f + 4 / 480f * 0.2f + 2 / 160f * 0.1f, total.totalPercentage, 5);
 
         Assert.Equal(new LevelInfo(1, 1), ProgressLoaderSaver.GetCurrentLevelInSlice(slice));
         ProgressLoaderSaver.CompleteLevel(new LevelInfo(1, 1), Run(7, 2, false, false, false), false);
@@ -139,6 +139,48 @@ public class ProgressTests
         Host.Frame();
         Assert.True(slot0.button.gameObject.activeSelf);
         Assert.Empty(Host.exceptions);
+    }
+
+    [Fact]
+    public void EverythingDoneIsAHundredPercent()
+    {
+        GameHost.Fresh();
+        GameHost.Features();
+        for (var i = 0; i < 160; i++)
+            ProgressLoaderSaver.CompleteLevel(new LevelInfo(1 + i / 40, i / 2 % 20), Run(5, 3, true, true, true, true), i % 2 == 1);
+        Assert.Equal(1f, ProgressLoaderSaver.GetTotalProgress().totalPercentage, 4);
+    }
+
+    [Fact]
+    public void SlotsOnDiskKeepTheirOwnFilesAndSlotZeroStaysInProgressJson()
+    {
+        var dir = GameHost.Fresh();
+        GameHost.Features();
+        ProgressLoaderSaver.CompleteLevel(new LevelInfo(1, 0), Run(5, 3, true, false, false), false);
+
+        ProgressLoaderSaver.SetSaveFile(1);
+        Assert.False(Completed(0));
+        ProgressLoaderSaver.CompleteLevel(new LevelInfo(1, 1), Run(5, 3, true, false, false), false);
+        Assert.Contains("\"isCompleted\":true", File.ReadAllText(Path.Combine(dir, "progress2.json")));
+
+        ProgressLoaderSaver.SetSaveFile(0);
+        Assert.True(Completed(0));
+        Assert.False(Completed(1));
+        Assert.True(Saved(dir).progresses.Find(p => p.levelInfo.Equals(new LevelInfo(1, 0))).levelStats.isCompleted);
+    }
+
+    [Fact]
+    public void AnUnreadableSlotFileGivesEmptyProgress()
+    {
+        var dir = GameHost.Fresh();
+        File.WriteAllText(Path.Combine(dir, "progress.json"), "");
+        GameHost.Features();
+        Assert.False(Completed(0));
+        ProgressLoaderSaver.CompleteLevel(new LevelInfo(1, 0), Run(5, 3, true, false, false), false);
+
+        File.WriteAllText(Path.Combine(dir, "progress2.json"), "{broken");
+        ProgressLoaderSaver.SetSaveFile(1);
+        Assert.False(Completed(0));
     }
 
     [Fact]
