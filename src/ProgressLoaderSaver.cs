@@ -62,11 +62,12 @@ public static class ProgressLoaderSaver
     }
 
     /// <summary>
-    /// Removes only the slot's PlayerPrefs key.
+    /// Removes the slot's PlayerPrefs key and its disk file.
     /// </summary>
     public static void ClearSaveFile(int saveFile)
     {
         PlayerPrefs.DeleteKey(PROGRESS_PLAYERPREFS[saveFile]);
+        File.Delete(GetProgressPath(saveFile));
 
         // When the cleared slot is active, reload so the in-memory progress reflects the deletion.
         if (saveFile == currentSaveFile)
@@ -361,7 +362,7 @@ public static class ProgressLoaderSaver
     /// </summary>
     private static bool LoadProgressDisk()
     {
-        var progressFilePath = GetProgressPath();
+        var progressFilePath = GetProgressPath(currentSaveFile);
 
         try
         {
@@ -418,7 +419,7 @@ public static class ProgressLoaderSaver
 
     private static void SaveProgressDisk()
     {
-        var progressFilePath = GetProgressPath();
+        var progressFilePath = GetProgressPath(currentSaveFile);
 
         // FileMode.Create truncates an existing file, so each save fully replaces the previous
         // contents.
@@ -487,12 +488,16 @@ public static class ProgressLoaderSaver
 
     /// <summary>
     /// PlayerPrefs.DeleteAll removes every key, including all slots, the slot index and the
-    /// NewChallengeHearts flags.
+    /// NewChallengeHearts flags; the slots' disk files are deleted too.
     /// </summary>
     public static void ResetProgress()
     {
         _progress = new ProgressInfo();
         _totalProgressDirtyFlag = true;
+        for (var i = 0; i < PROGRESS_PLAYERPREFS.Length; i++)
+        {
+            File.Delete(GetProgressPath(i));
+        }
         SaveProgress();
         PlayerPrefs.DeleteAll();
     }
@@ -546,9 +551,9 @@ public static class ProgressLoaderSaver
     /// One file per save slot under Application.persistentDataPath, named after the slot's
     /// PlayerPrefs key: progress.json, progress2.json, progress3.json.
     /// </summary>
-    private static string GetProgressPath()
+    private static string GetProgressPath(int saveFile)
     {
-        return GetRootDirectory() + "/" + PROGRESS_PLAYERPREFS[currentSaveFile].ToLowerInvariant() + ".json";
+        return GetRootDirectory() + "/" + PROGRESS_PLAYERPREFS[saveFile].ToLowerInvariant() + ".json";
     }
 
     private static string GetRootDirectory()

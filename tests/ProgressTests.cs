@@ -167,6 +167,14 @@ public class ProgressTests
         Assert.True(Completed(0));
         Assert.False(Completed(1));
         Assert.True(Saved(dir).progresses.Find(p => p.levelInfo.Equals(new LevelInfo(1, 0))).levelStats.isCompleted);
+
+        ProgressLoaderSaver.ClearSaveFile(1);
+        Assert.False(File.Exists(Path.Combine(dir, "progress2.json")));
+        Assert.True(Completed(0));
+        ProgressLoaderSaver.SetSaveFile(2);
+        ProgressLoaderSaver.ResetProgress();
+        ProgressLoaderSaver.SetSaveFile(0);
+        Assert.False(Completed(0));
     }
 
     [Fact]
