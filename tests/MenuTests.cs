@@ -216,8 +216,8 @@ public class MenuTests
         Assert.Equal("00:35.00", card.realtimeText.text);
         Assert.Equal("10", card.jumpText.text);
         Assert.Same(ColorManager.instance.backupWorldSpritesSO.worldSprites[1], card.organImage.sprite);
-        // 2/80*0.6 + 1/80*0.2 + 5/480*0.2 + 1/160*0.1
-        Assert.Equal(0.0202f, progress.statsImage.fillAmount, 4);
+        // 2/80*0.5 + 1/80*0.2 + 5/480*0.2 + 1/160*0.1
+        Assert.Equal(0.0177f, progress.statsImage.fillAmount, 4);
         Assert.Equal("2% complete", progress.localize.GetComponent<Text>().text);
 
         // An emptied save slot: no finished world, the lock card instead.
