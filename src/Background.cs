@@ -25,6 +25,11 @@ public class Background : MonoBehaviour
         BackgroundElement.OnUpdate += HandleBackgroundElementWasChanged;
     }
 
+    private void OnDestroy()
+    {
+        BackgroundElement.OnUpdate -= HandleBackgroundElementWasChanged;
+    }
+
     public void GenerateBackground(Blueprint blueprint)
     {
         _currentBlueprint = blueprint;
@@ -73,7 +78,7 @@ public class Background : MonoBehaviour
 
     public BackgroundElement Select(int index)
     {
-        if (_currentBlueprint != null && _currentBlueprint.backgroundElements.Count > index)
+        if (_currentBlueprint != null && _backgroundElements.Count > index)
         {
             return _backgroundElements[index];
         }

@@ -63,11 +63,11 @@ public class Face : MonoBehaviour
         {
             browR.sprite = null;
         }
-        if (expressionData.pupilL)
+        if (expressionData.pupilL && pupilL)
         {
             pupilL.sprite = expressionData.pupilL;
         }
-        if (expressionData.pupilR)
+        if (expressionData.pupilR && pupilR)
         {
             pupilR.sprite = expressionData.pupilR;
         }

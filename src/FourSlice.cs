@@ -108,18 +108,18 @@ public class FourSlice : MonoBehaviour {
             return;
         }
         
-        if (!_up && UnityEngine.Random.value < 0.1f) {
+        if (!_up && UnityEngine.Random.value < decoChance) {
             _deco           = SimplePool.Spawn(decoPrefab, transform.position + transform.up, Quaternion.identity, transform);
         }
-        else if (!_down && UnityEngine.Random.value < 0.1f) {
+        else if (!_down && UnityEngine.Random.value < decoChance) {
             _deco           = SimplePool.Spawn(decoPrefab, transform.position - transform.up, Quaternion.identity, transform);
             _deco.transform.up = Vector2.down;
         }
-        else if (!_right && UnityEngine.Random.value < 0.1f) {
+        else if (!_right && UnityEngine.Random.value < decoChance) {
             _deco           = SimplePool.Spawn(decoPrefab, transform.position + transform.right, Quaternion.identity, transform);
             _deco.transform.up = Vector2.right;
         }
-        else if (!_left && UnityEngine.Random.value < 0.1f) {
+        else if (!_left && UnityEngine.Random.value < decoChance) {
             _deco           = SimplePool.Spawn(decoPrefab, transform.position - transform.right, Quaternion.identity, transform);
             _deco.transform.up = Vector2.left;
         }

@@ -59,6 +59,8 @@ public class InSceneBuilder : InScene
         }
         else
         {
+            Bubble.OnDie -= HandleDie;
+            WinZone.OnWinLevel -= ToggleTesting;
             yield return levelGenerator.RemoveCurrentSection();
             ShotTimeManager.instance.StartStopTime(false);
             instance = null;

@@ -42,6 +42,11 @@ public class Key : MonoBehaviour
         _particleTimer = Random.Range(0f, particleFreq);
     }
 
+    void OnDestroy()
+    {
+        Bubble.OnSpawn -= Reappear;
+    }
+
     void HandleSectionReady()
     {
         // Reappear still walks the previously cached blocks; the arrays are refreshed only

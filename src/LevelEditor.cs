@@ -67,8 +67,12 @@ public class LevelEditor : MonoBehaviour
         // type's action.
         SetBlockType(BlockType.regular);
         SetState(State.block);
-        // Not unsubscribed in this class, so the static event keeps a reference to this editor.
         LevelGenerator.OnNewSection += HandleNewSection;
+    }
+
+    private void OnDestroy()
+    {
+        LevelGenerator.OnNewSection -= HandleNewSection;
     }
 
     void HandleNewSection(LevelSection newSection)
@@ -330,10 +334,10 @@ public class LevelEditor : MonoBehaviour
 
     void PlaceStartUpdate()
     {
-        // Keeps a single start tile: the existing one is removed before placing, so each click
-        // moves it.
+        // Keeps a single start tile: the existing one is removed before placing on a free cell, so
+        // each click there moves it.
         var prevBlock = _section.blueprint.GetTileOfType(BlockType.start);
-        if (prevBlock != null)
+        if (prevBlock != null && !CheckOverlap(_worldPos))
             levelGenerator.currentSection.RemoveBlock(prevBlock);
         PlaceBlock(BlockType.start);
     }
@@ -342,7 +346,7 @@ public class LevelEditor : MonoBehaviour
     {
         // Same as start: only one end tile is kept.
         var prevBlock = _section.blueprint.GetTileOfType(BlockType.end);
-        if (prevBlock != null)
+        if (prevBlock != null && !CheckOverlap(_worldPos))
             levelGenerator.currentSection.RemoveBlock(prevBlock);
         PlaceBlock(BlockType.end);
     }

@@ -68,9 +68,9 @@ public class LevelGenerator : MonoBehaviour
             Debug.Log("Unloading LevelGenerator");
         }
         if (OnUnloadLevelGenerator != null) {
-            // Subscribers receive the current section's blueprint when this generator is
-            // destroyed.
-            OnUnloadLevelGenerator(currentSection.blueprint);
+            // Subscribers receive the current section's blueprint, or null when there is no
+            // section, when this generator is destroyed.
+            OnUnloadLevelGenerator(currentSection ? currentSection.blueprint : null);
         }
     }
 }

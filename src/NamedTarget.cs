@@ -8,7 +8,6 @@ public class NamedTarget : MonoBehaviour
     public bool isInWorldSpace;
 
     private void Awake() {
-        if (!namedTargets.ContainsKey(myName))
-            namedTargets.Add(myName, this);
+        namedTargets[myName] = this;
     }
 }

@@ -67,9 +67,11 @@ public class SpitkisserController : MonoBehaviour
 				break;
 			case SpitkisserCharacter.crush:
 				_currentDoll = crush;
+				_currentDoll.transform.localPosition = new Vector2(0, _currentDoll.transform.localPosition.y);
 				break;
 			case SpitkisserCharacter.sweetheart:
 				_currentDoll = sweetheart;
+				_currentDoll.transform.localPosition = new Vector2(0, _currentDoll.transform.localPosition.y);
 				break;
 			case SpitkisserCharacter.crushAndSweetheart:
 				_currentDoll = crush;

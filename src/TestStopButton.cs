@@ -16,6 +16,11 @@ public class TestStopButton : MonoBehaviour
         InSceneBuilder.OnChangeTestState += HandleChangeTestState;
     }
 
+    private void OnDestroy()
+    {
+        InSceneBuilder.OnChangeTestState -= HandleChangeTestState;
+    }
+
     private void HandleChangeTestState(bool doTest)
     {
         image.sprite = doTest ? pauseSprite : playSprite;

@@ -58,6 +58,7 @@ public class TravelAlongEdges : MonoBehaviour
         _simulate = true;
         _hasHitFirstWall = false;
         _isLerping = false;
+        disableOnCorner.enabled = true;
         _startUp = Vector2.zero;
 
         RaycastHit2D hit = Physics2D.Raycast(_startPosition, Vector2.right, 1, groundLayer);

@@ -189,4 +189,80 @@ public class BlockTests
         Assert.Equal(new[] { false, false, false }, StatsRecorder.currentStats.gems);
         Assert.Empty(Host.exceptions);
     }
+
+    [Fact]
+    public void AKeyGoneWithItsSectionIsNotRestoredAndACrawlerKilledInACornerKeepsItsFace()
+    {
+        GameHost.Fresh();
+        LevelScenes.WriteLevels(new[] { ".....X....", "..K..#....", ".S........", "##########" });
+        int died = 0;
+        Bubble.OnDie += () => died++;
+        LevelScenes.Play();
+        var crawler = At<TravelAlongEdges>(5, 3);
+        crawler.OnCorner += () => bubble.Kill(); // dies while the crawler turns over the block's edge
+        Assert.True(Until(() => died == 1));
+        Host.Run(0.2f);
+        Assert.True(crawler.disableOnCorner.enabled);
+
+        Drop(2, 4); // the key is taken, then its section goes and a bubble spawns
+        var key = At<Key>(2, 2);
+        Assert.True(Until(() => key.childRenderer.color.Equals(Color.clear)));
+        Object.Destroy(InSceneLevel.instance.levelGenerator.currentSection.gameObject);
+        Host.Frame();
+        bubble.Spawn(new Vector2(1, 1));
+        Assert.Equal(Color.clear, key.childRenderer.color);
+    }
+
+    [Fact]
+    public void ASingleKisserAfterThePairStandsInTheMiddle()
+    {
+        GameHost.Fresh();
+        LevelScenes.WriteLevels(new[] { ".S..E", "#####" }, new[] { ".S..E", "#####" });
+        LevelScenes.levelExtras = _ =>
+        {
+            var seq = LevelScenes.emojis.emojiSequences;
+            seq[0].spitkisserCharacter = SpitkisserCharacter.crushAndSweetheart;
+            var next = ScriptableObject.CreateInstance<EmojiSequenceSO>();
+            (next.levelInfo, next.isPreLevel, next.emoji, next.spitkisserCharacter) = (new LevelInfo(1, 1), true, seq[0].emoji, SpitkisserCharacter.crush);
+            LevelScenes.emojis.emojiSequences = seq.Append(next).ToArray();
+        };
+        LevelScenes.Play(PlayType.story);
+        SpitkisserController Kisser() => Object.FindObjectsOfType<SpitkisserController>().Single(k => k.isStartKisser);
+        Assert.Equal(-1, Kisser().crush.transform.localPosition.x);
+        bool started = false;
+        InSceneLevel.OnStartNewLevel += () => started = true;
+        InSceneLevel.instance.GotoNextLevel();
+        Assert.True(Until(() => started, 5));
+        Assert.False(Kisser().sweetheart.gameObject.activeSelf);
+        Assert.Equal(0, Kisser().crush.transform.localPosition.x);
+    }
+
+    [Fact]
+    public void AFaceWithoutPupilsTakesAnExpressionAndANamedTargetTakesTheDestroyedOnesPlace()
+    {
+        GameHost.Fresh();
+        SpriteRenderer R() => new GameObject("R", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+        var face = new GameObject("Face").AddComponent<Face>();
+        (face.eyeL, face.eyeR, face.mouth) = (R(), R(), R());
+        face.happyExpression = ScriptableObject.CreateInstance<ExpressionSO>();
+        (face.happyExpression.pupilL, face.happyExpression.pupilR, face.happyExpression.mouth) = (LevelScenes.Blank("p"), LevelScenes.Blank("p"), LevelScenes.Blank("smile"));
+        face.MakeExpression(ExpressionType.happy);
+        Assert.Equal("smile", face.mouth.sprite.name);
+
+        GameObject Target(float x)
+        {
+            var go = new GameObject("Target");
+            go.SetActive(false);
+            (go.transform.position, go.AddComponent<NamedTarget>().myName) = (new Vector3(x, 0), "goal");
+            go.SetActive(true);
+            return go;
+        }
+        Object.Destroy(Target(1)); // its scene unloads, then loads again
+        Host.Frame();
+        Target(3);
+        var follower = new GameObject("Follower").AddComponent<StayOnTarget>();
+        follower.targetName = "goal";
+        Host.Frame();
+        Assert.Equal(new Vector3(3, 0), follower.transform.position);
+    }
 }

@@ -177,6 +177,12 @@ public class EditorTests
         Assert.Single(At(2, 0));
 
         Pick(State.block, BlockType.start);
+        Click(2, 0); // an occupied cell keeps the start and end where they are
+        Pick(State.block, BlockType.end);
+        Click(2, 0);
+        Assert.Equal((new Vector2(1, 1), new Vector2(7, 1)), (Where(BlockType.start).Single(), Where(BlockType.end).Single()));
+
+        Pick(State.block, BlockType.start);
         Click(3, 1);
         Assert.Equal(new[] { new Vector2(3, 1) }, Where(BlockType.start));
         Pick(State.block, BlockType.end);
@@ -208,6 +214,27 @@ public class EditorTests
         Pick(State.eraseWater);
         Click(2, 2);
         Assert.Empty(At(2, 2));
+        Assert.Empty(Host.exceptions);
+    }
+
+    [Fact]
+    public void LeavingTheEditorLeavesNoHandlerOnTheStaticEvents()
+    {
+        bool told = false;
+        LevelGenerator.OnUnloadLevelGenerator += b => told = b == null;
+        OpenEditor();
+        var go = LevelScenes.Child(editor.toolsPanel, "TestStop", typeof(RectTransform));
+        var button = go.AddComponent<TestStopButton>();
+        (button.image, button.playSprite) = (go.AddComponent<Image>(), LevelScenes.Blank("play"));
+
+        SceneLoader.instance.Back(); // out of the level base, then of the builder: its generator goes with no section
+        Assert.True(Host.RunUntil(() => SceneBehaviour.current.mySceneSO == Scenes.builder && !SceneLoader.instance.isWorking, 5));
+        SceneLoader.instance.Back();
+        Assert.True(Host.RunUntil(() => SceneManager.sceneCount == 1 && !SceneLoader.instance.isWorking, 5));
+        Assert.True(told);
+        SceneLoader.instance.LoadScene(Scenes.builder);
+        Assert.True(Host.RunUntil(() => InSceneBuilder.instance && !SceneLoader.instance.isWorking, 5));
+        Assert.Null(button.image.sprite);
         Assert.Empty(Host.exceptions);
     }
 }
