@@ -195,8 +195,8 @@ public class ComicTests
         Assert.Equal(new[] { "ui_lock_locked" }, SoundEngine.events);
     }
 
-    [Fact]
-    public void StickTurnsBackFromTheLastPage()
+    /// <summary>A comic scene holding the book of level 1/0's strip.</summary>
+    static Book OneStripBook()
     {
         GameHost.Fresh();
         var root = new GameObject("Comic");
@@ -204,6 +204,13 @@ public class ComicTests
         Scenes.Add<AppleTvControllerManager>("AppleTvControllerManager", root.transform);
         var book = AddBook(root.transform, Strip(new LevelInfo(1, 0)), false);
         root.SetActive(true);
+        return book;
+    }
+
+    [Fact]
+    public void StickTurnsBackFromTheLastPage()
+    {
+        var book = OneStripBook();
         var stick = ReInput.players.GetPlayer(0);
 
         stick.SetAxis("X", 1);
@@ -220,12 +227,7 @@ public class ComicTests
     [Fact]
     public void AReleaseWithoutAGrabTurnsNoPage()
     {
-        GameHost.Fresh();
-        var root = new GameObject("Comic");
-        root.SetActive(false);
-        Scenes.Add<AppleTvControllerManager>("AppleTvControllerManager", root.transform);
-        var book = AddBook(root.transform, Strip(new LevelInfo(1, 0)), false);
-        root.SetActive(true);
+        var book = OneStripBook();
         foreach (var page in book.GetComponentsInChildren<Page>()) page.initialBookState = Book.State.inactive;
         Host.Frame();
 
