@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 9: the block types keep their rules in a built section. The bubble is put next to each block
+/// The block types keep their rules in a built section. The bubble is put next to each block
 /// through its own Spawn and Jump, as StartPosition and ShotManager call them.
 /// </summary>
 public class BlockTests

@@ -8,7 +8,7 @@ using Xunit;
 using State = LevelEditor.State;
 
 /// <summary>
-/// Job 10 (level editor): the "Builder" scene as its scene file would hold it (the builder, its
+/// The level editor: the "Builder" scene as its scene file would hold it (the builder, its
 /// level generator, the editor with its grid canvas, the tools and background panels), over the
 /// level base scene, driven by the mouse on grid cells.
 /// </summary>

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Jobs 6, 7 and 8 (play, finish, die) and the rules they rest on.</summary>
+/// <summary>Playing, finishing and dying in a level, and the rules they rest on.</summary>
 public class PlayTests
 {
     static Bubble bubble => Bubble.instance;

@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 18 (speed-run timer): the level scene's timer HUD, switched by the settings panel's toggle.</summary>
+/// <summary>The speed-run timer: the level scene's timer HUD, switched by the settings panel's toggle.</summary>
 public class TimerTests
 {
     static Timer hud;

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 17 (tutorials): the level scene's TutorialManager with its tutorial and message prefabs.</summary>
+/// <summary>Tutorials: the level scene's TutorialManager with its tutorial and message prefabs.</summary>
 public class TutorialTests
 {
     /// <summary>
