@@ -215,9 +215,7 @@ public class Page : MonoBehaviour {
 
             }
             
-			Vector3 v = _vsB[i];
-			v = pos;
-			_vsB[i] = v;
+			_vsB[i] = pos;
         }
         
         _mesh.vertices = _vs;

@@ -9,6 +9,6 @@ public class SuperBounce : MonoBehaviour
     {
         highlightRenderer.enabled = true;
         highlightRenderer.color = Color.white;
-        Tween tween = highlightRenderer.DOFade(0, 0.2f).OnComplete(()=> highlightRenderer.enabled = false);
+        highlightRenderer.DOFade(0, 0.2f).OnComplete(()=> highlightRenderer.enabled = false);
     }
 }
