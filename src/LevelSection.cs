@@ -122,7 +122,7 @@ public class LevelSection : MonoBehaviour
     }
 
     /// <summary>
-    /// doInvert selects localPositionInverted instead of localPosition. Every call shown passes
+    /// doInvert selects localPositionInverted instead of localPosition. Every call passes
     /// false.
     /// </summary>
     void Spawn(TileData tileData, bool doInvert)
