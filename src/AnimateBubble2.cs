@@ -164,8 +164,8 @@ public class AnimateBubble2 : MonoBehaviour
     private void SquashAndStretch(Vector2 normal, float duration)
     {
         transform.DOComplete();
-        var value = Mathf.Abs(Vector2.Dot(Bubble.instance.velocityBeforeCollision, normal));
-        transform.DOPunchScale(new Vector3(landSquashAmountX * value, landSquashAmountY * value, 0), duration);
+        var normalSpeed = Mathf.Abs(Vector2.Dot(Bubble.instance.velocityBeforeCollision, normal));
+        transform.DOPunchScale(new Vector3(landSquashAmountX * normalSpeed, landSquashAmountY * normalSpeed, 0), duration);
     }
 
     private void Update()

@@ -32,7 +32,7 @@ public class Book : MonoBehaviour {
     private int _pageNumberInt;
     private bool _isPageGrabbed;
     private float _target;
-    private List<float> _lastYPositions;
+    private List<float> _lastDragPositions;
     private int _numberOfPages;
     private Animator _animator;
     private State _state;
@@ -56,8 +56,8 @@ public class Book : MonoBehaviour {
 	    }
 
 	    var joystickController = AppleTvControllerManager.instance.lastActiveController as Rewired.Joystick;
-	    var isJoyStickTypeController = (joystickController != null) && joystickController.hardwareTypeGuid.Equals(new Guid("bc043dba-df07-4135-929c-5b4398d29579"));
-        _invertControls = isJoyStickTypeController;
+	    var isSiriRemote = (joystickController != null) && joystickController.hardwareTypeGuid.Equals(new Guid("bc043dba-df07-4135-929c-5b4398d29579"));
+        _invertControls = isSiriRemote;
         
 
         SetStartPage(0);
@@ -92,7 +92,7 @@ public class Book : MonoBehaviour {
 	{
         _pages = GetComponentsInChildren<Page>();
         _numberOfPages = _pages.Length;
-        _lastYPositions = new List<float>();
+        _lastDragPositions = new List<float>();
 
         SetState(_pages[_pageNumberInt].initialBookState);
 
@@ -150,13 +150,13 @@ public class Book : MonoBehaviour {
     {
         var mouseX = Mathf.Clamp01(Input.mousePosition.x / Screen.width);
 
-        var temp = mouseX + _pageGrabOffset;
+        var dragPosition = mouseX + _pageGrabOffset;
 
         if (Input.GetMouseButtonDown(0) && _state != State.inactive && _pageNumberInt != _pages.Length - 1)
         {
             _isPageGrabbed = true;
             _pageGrabOffset = 1 - mouseX;
-            temp = mouseX + _pageGrabOffset;
+            dragPosition = mouseX + _pageGrabOffset;
             
             Audio.Event("i_flip_page_loop_start");
             
@@ -165,15 +165,15 @@ public class Book : MonoBehaviour {
         {
             //  Take last few positions into account
 
-            int c = _lastYPositions.Count - 1;
+            int c = _lastDragPositions.Count - 1;
             var speed = 0f;
             for (int i = 1; i <= c; i++)
             {
-                speed += _lastYPositions[i] - _lastYPositions[i - 1];
+                speed += _lastDragPositions[i] - _lastDragPositions[i - 1];
             }
             speed /= c;
 
-            var temp2 = _pageNumberInt;
+            var formerPageNumber = _pageNumberInt;
             if (Mathf.Abs(speed) > velocityThreshold)
             {
                 
@@ -189,22 +189,22 @@ public class Book : MonoBehaviour {
             }
             else
             {
-                _pageNumberInt += temp - 0.5f < 0 ? 1 : 0;
+                _pageNumberInt += dragPosition - 0.5f < 0 ? 1 : 0;
                 if (_pageNumberInt != _numberOfPages - 1)
                 {
                     _animator.Play("hint");
                 }
             }
             _pageNumberInt = Mathf.Clamp(_pageNumberInt, 0, _numberOfPages - 1);
-            if (temp2 != _pageNumberInt)
+            if (formerPageNumber != _pageNumberInt)
             {
-                SwitchPage(temp2);
+                SwitchPage(formerPageNumber);
                 
-                if (_pageNumberInt - temp2 == 1)
+                if (_pageNumberInt - formerPageNumber == 1)
                 {
                     Audio.Event("i_flip_page_next");
                 }
-                else if (_pageNumberInt - temp2 == -1)
+                else if (_pageNumberInt - formerPageNumber == -1)
                 {
                     Audio.Event("i_flip_page_previous");
                 }
@@ -214,12 +214,12 @@ public class Book : MonoBehaviour {
             _target = _pageNumberInt;
 
             _isPageGrabbed = false;
-            _lastYPositions.Clear();
+            _lastDragPositions.Clear();
         }
 
         if (_isPageGrabbed)
         {
-            _target = 1 - temp + _pageNumberInt;
+            _target = 1 - dragPosition + _pageNumberInt;
         }
 
         _target = Mathf.Clamp(_target, -0.5f, _numberOfPages - 0.5f);
@@ -246,23 +246,23 @@ public class Book : MonoBehaviour {
         {
             //  Track the current velocity (across the screen)
 
-            _lastYPositions.Add(temp);
-            if (_lastYPositions.Count > 10)
+            _lastDragPositions.Add(dragPosition);
+            if (_lastDragPositions.Count > 10)
             {
-                _lastYPositions.RemoveAt(0);
+                _lastDragPositions.RemoveAt(0);
             }
 
             //  At least two positions recorded
 
-            if (_lastYPositions.Count > 1)
+            if (_lastDragPositions.Count > 1)
             {
                 float average = 0;
-                for (int i = 1; i < _lastYPositions.Count; i++)
+                for (int i = 1; i < _lastDragPositions.Count; i++)
                 {
-                    average += _lastYPositions[i] - _lastYPositions[i - 1];
+                    average += _lastDragPositions[i] - _lastDragPositions[i - 1];
                 }
 
-                average /= (_lastYPositions.Count - 1);
+                average /= (_lastDragPositions.Count - 1);
                 _transitionSpeed = Mathf.Abs(average);
                 Audio.Rtpc("rtpc_comic_drag_velocity", _transitionSpeed * transitionSpeedSoundFactor);
             }

@@ -551,7 +551,7 @@ public class Bubble : MonoBehaviour {
             return;
         _didAttachOrBounceThisFrame = true;
 
-        bool wasInAir = attachedToTransform;
+        bool wasAttached = attachedToTransform;
 
         SuperBounce bounce = col.GetComponent <SuperBounce> ();
         if (bounce) {
@@ -595,7 +595,7 @@ public class Bubble : MonoBehaviour {
             if(OnHitWall != null)
                 OnHitWall();
 
-            if(!wasInAir)
+            if(!wasAttached)
                 EndAir();
         }
     }

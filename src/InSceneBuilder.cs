@@ -67,11 +67,11 @@ public class InSceneBuilder : InScene
         }
 
         // Null entries are skipped, so destroyed objects left in the list do not throw.
-        foreach (var gos in objectsToControl)
+        foreach (var controlledObject in objectsToControl)
         {
-            if (gos)
+            if (controlledObject)
             {
-                gos.SetActive(setVisible);
+                controlledObject.SetActive(setVisible);
             }
         }
         

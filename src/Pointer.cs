@@ -95,9 +95,9 @@ public class Pointer : MonoBehaviour
                 target.GetWorldCorners(corners);
                 pointerImage.transform.position = Vector3.Lerp(pointerImage.transform.position, corners[3], lerpSpeed);
                 pointerImage.sprite = ReInput.players.GetPlayer(0).GetButton("A") ? pointerPress : pointerNeutral;
-                var pivot1 = pointerImage.sprite.pivot;
-                var normalizedPivot1 = new Vector2(pivot1.x / pointerImage.sprite.rect.width, pivot1.y / pointerImage.sprite.rect.height);
-                pointerRectTransform.pivot = normalizedPivot1;
+                var controllerPivot = pointerImage.sprite.pivot;
+                var normalizedControllerPivot = new Vector2(controllerPivot.x / pointerImage.sprite.rect.width, controllerPivot.y / pointerImage.sprite.rect.height);
+                pointerRectTransform.pivot = normalizedControllerPivot;
                 break;
             }
             default:

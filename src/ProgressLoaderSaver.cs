@@ -453,9 +453,9 @@ public static class ProgressLoaderSaver
     public static LevelInfo GetCurrentLevelInSlice(LevelSlice levelSlice)
     {
         var ret = new LevelInfo(levelSlice.worlds[levelSlice.worlds.Length - 1], 99);
-        var foundSliceWorld = false;
+        var foundUncompletedLevel = false;
 
-        var firstLevel = new LevelInfo(levelSlice.worlds[0], 0);
+        var lastCompletedLevel = new LevelInfo(levelSlice.worlds[0], 0);
 
         foreach (var l in BlueprintHolder.loadedLevels)
         {
@@ -469,21 +469,21 @@ public static class ProgressLoaderSaver
                     if (lp.levelInfo.ToInt() < ret.ToInt())
                     {
                         ret = lp.levelInfo;
-                        foundSliceWorld = true;
+                        foundUncompletedLevel = true;
                     }
                 }
-                else if (lp.levelInfo.ToInt() > firstLevel.ToInt())
+                else if (lp.levelInfo.ToInt() > lastCompletedLevel.ToInt())
                 {
-                    firstLevel = lp.levelInfo;
+                    lastCompletedLevel = lp.levelInfo;
                 }
             }
         }
 
-        if (foundSliceWorld)
+        if (foundUncompletedLevel)
         {
             return ret;
         }
-        return firstLevel;
+        return lastCompletedLevel;
     }
 
     /// <summary>

@@ -142,7 +142,7 @@ public class SceneLoader : MonoBehaviour
 
     public bool IsLoaded(SceneSO sceneSO)
     {
-        var loadedScene = SceneBehaviour.sceneBehaviours[sceneSO.buildName];
-        return loadedScene.isLoaded;
+        var sceneBehaviour = SceneBehaviour.sceneBehaviours[sceneSO.buildName];
+        return sceneBehaviour.isLoaded;
     }
 }

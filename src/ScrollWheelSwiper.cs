@@ -40,17 +40,17 @@ public class ScrollWheelSwiper : MonoBehaviour, IInitializePotentialDragHandler,
         } else if (diffAngle < -180) {
             diffAngle = diffAngle % 360 + 360;
         }
-        float externalValue = diffAngle / (tilePlacer.angleBetween / 2);
+        float normalizedAngle = diffAngle / (tilePlacer.angleBetween / 2);
 
         if (Input.GetKeyDown(KeyCode.RightArrow)) {
-            rectTransform.eulerAngles -= Vector3.forward * externalValue;
+            rectTransform.eulerAngles -= Vector3.forward * normalizedAngle;
             if (_state == State.relaxed) {
                 SetState(State.inMotion);
             }
             _letGoVelocity = speedForSwitch;
         }
         else if (Input.GetKeyDown(KeyCode.LeftArrow)) {
-            rectTransform.eulerAngles += Vector3.forward * externalValue;
+            rectTransform.eulerAngles += Vector3.forward * normalizedAngle;
 
             if (_state == State.relaxed) {
                 SetState(State.inMotion);
@@ -76,7 +76,7 @@ public class ScrollWheelSwiper : MonoBehaviour, IInitializePotentialDragHandler,
                 float force = forceTowardsTiles * diffAngle / (tilePlacer.angleBetween / 2);
                 _letGoVelocity += force * Time.deltaTime;
                 
-                _letGoVelocity *= drag * Mathf.Clamp01(Mathf.Abs(externalValue) + 1);
+                _letGoVelocity *= drag * Mathf.Clamp01(Mathf.Abs(normalizedAngle) + 1);
                 rectTransform.eulerAngles -= Vector3.forward * _letGoVelocity * Time.deltaTime;
 
                 if (Mathf.Abs(_letGoVelocity) < activateThresholdSpeed && Mathf.Abs(diffAngle) < activateThresholdAngle) {
@@ -172,9 +172,9 @@ public class ScrollWheelSwiper : MonoBehaviour, IInitializePotentialDragHandler,
         } else if (diffAngle < -180) {
             diffAngle = diffAngle % 360 + 360;
         }
-        float externalValue = diffAngle / (tilePlacer.angleBetween / 2);
+        float normalizedAngle = diffAngle / (tilePlacer.angleBetween / 2);
 
-        rectTransform.eulerAngles -= Vector3.forward * externalValue;
+        rectTransform.eulerAngles -= Vector3.forward * normalizedAngle;
         SetState(State.inMotion);
         _letGoVelocity = -speedForSwitch * placement;
         ScrollWheelTile.current.Activate(false);

@@ -5,7 +5,7 @@ public static class TileCalculator
 		int count = 0;
 		int addedDirections = 0;
 		int lastDirection = -1;
-		int freeDirection = -1;
+		int blockedDirection = -1;
 
 		for (int i = 0; i < 4; i++)
 		{
@@ -17,7 +17,7 @@ public static class TileCalculator
 			}
 			else
 			{
-				freeDirection = i;
+				blockedDirection = i;
 			}
 		}
 
@@ -71,7 +71,7 @@ public static class TileCalculator
 				break;
 			case 3:
 				//horseshoe case
-				switch (freeDirection)
+				switch (blockedDirection)
 				{
 					case 0:
 						return new BlockSpriteData(BlockSpriteType.horseshoe);

@@ -134,8 +134,8 @@ public class TravelAlongEdges : MonoBehaviour
             return;
         }
 
-        RaycastHit2D rightHit = Physics2D.Raycast(transform.position, _direction, lookAhead, groundLayer);
-        if (rightHit)
+        RaycastHit2D forwardHit = Physics2D.Raycast(transform.position, _direction, lookAhead, groundLayer);
+        if (forwardHit)
         {
             if (DEBUG)
             {
@@ -148,7 +148,7 @@ public class TravelAlongEdges : MonoBehaviour
 
             _direction = Quaternion.AngleAxis(travelsClockwise ? 90 : -90, Vector3.forward) * _direction;
 
-            transform.position = rightHit.point + rightHit.normal * distanceToWall + _direction * 0.4f;
+            transform.position = forwardHit.point + forwardHit.normal * distanceToWall + _direction * 0.4f;
             _hasHitFirstWall = true;
             return;
         }

@@ -47,17 +47,17 @@ public class VerticalScrollable : Selectable {
             }
 
             rectTransform.anchoredPosition += Vector2.up * _deltay;
-            var panelsPerScreen = viewport.rect.height;
+            var viewportHeight = viewport.rect.height;
 
             if (rectTransform.anchoredPosition.y < 0) {
                 _deltay = 0;
-                var bg = new Vector2(rectTransform.anchoredPosition.x, 0);
-                rectTransform.anchoredPosition = Vector2.Lerp(rectTransform.anchoredPosition, bg, 0.1f);
-            } else if (rectTransform.anchoredPosition.y > rectTransform.sizeDelta.y - panelsPerScreen) {
+                var targetPosition = new Vector2(rectTransform.anchoredPosition.x, 0);
+                rectTransform.anchoredPosition = Vector2.Lerp(rectTransform.anchoredPosition, targetPosition, 0.1f);
+            } else if (rectTransform.anchoredPosition.y > rectTransform.sizeDelta.y - viewportHeight) {
                 _deltay = 0;
-                var rectHeight = Mathf.Clamp(rectTransform.sizeDelta.y - panelsPerScreen, 0, float.PositiveInfinity);
-                var bg = new Vector2(rectTransform.anchoredPosition.x, rectHeight);
-                rectTransform.anchoredPosition = Vector2.Lerp(rectTransform.anchoredPosition, bg, 0.1f);
+                var maxScrollY = Mathf.Clamp(rectTransform.sizeDelta.y - viewportHeight, 0, float.PositiveInfinity);
+                var targetPosition = new Vector2(rectTransform.anchoredPosition.x, maxScrollY);
+                rectTransform.anchoredPosition = Vector2.Lerp(rectTransform.anchoredPosition, targetPosition, 0.1f);
                 OnHitBottom?.Invoke();
             }
         }
